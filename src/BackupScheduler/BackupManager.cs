@@ -137,8 +137,8 @@ namespace BackupScheduler {
                                         }
                                     }
     
-                                    // Check if we should do monthly stuff
-                                    if ( DateTimeUtils.IsNull( configItem.LastMonthlyRevolveDone ) || configItem.LastMonthlyRevolveDone.Month != now.Month )
+                                    // Check if we should do monthly stuff, on or after the configured day of the month
+                                    if ( ( DateTimeUtils.IsNull( configItem.LastMonthlyRevolveDone ) || configItem.LastMonthlyRevolveDone.Month != now.Month ) && now.Day >= configItem.RevolvingMonthDay )
                                     {
                                         DoMonthlyRevolve( configItem );
                                     }
@@ -152,16 +152,14 @@ namespace BackupScheduler {
                                 {
                                     strMailSubject = string.Format( "Backup Scheduler Error Report for profile '{0}'", configItem.Name );
                                     strMailMessage = strSuccess;
-                                    // A failed send throws into the outer catch. That skips
-                                    // Running = false and the remaining profiles in this pass, and
-                                    // it leaves m_bCheckingSchedules set. The form is still
-                                    // re-enabled in finally.
+                                    // A failed send throws into the outer catch. That skips the
+                                    // remaining profiles in this pass; finally resets the flags.
                                     if ( !Mail.SendMail( MainForm.Form.Document.OptionsData, configItem.EmailAddress, strMailSubject, strMailMessage, new StringArrayList() ) )
                                     {
                                         throw new Exception( "Failed to send mail" );
                                     }
                                 }
-                                else if ( configItem.EmailSuccessReports )
+                                else if ( configItem.NumErrors <= 0 && configItem.EmailSuccessReports )
                                 {
                                     strMailSubject = string.Format( "Backup Scheduler Success Report for profile '{0}'", configItem.Name );
                                     strMailMessage = strSuccess;
@@ -192,10 +190,6 @@ namespace BackupScheduler {
                         }
                     }
                 }
-
-                // This flag is cleared only on the normal path, so any exception caught below
-                // leaves CheckingSchedules true.
-                m_bCheckingSchedules = false;
             }
             catch(Exception e)
             {
@@ -206,6 +200,10 @@ namespace BackupScheduler {
             }
             finally
             {
+                // Reset on every path, so a failed pass does not stop later backups.
+                this.Running = false;
+                m_bCheckingSchedules = false;
+
                 // mainForm was already dereferenced inside the loop, so this null check only
                 // protects the finally block when no profile was due.
                 if ( mainForm != null )
@@ -296,8 +294,7 @@ namespace BackupScheduler {
 
         /// <summary>
         /// This creates the folder that holds the zip path and returns true when the API reports a
-        /// non-zero result. The directory name comes back without a trailing separator, so the last
-        /// folder level may not be created.
+        /// non-zero result. The API creates every folder up to the last separator of the file path.
         /// </summary>
         public bool ForceCreationOfZipDir( string strFilePath )
         {
@@ -306,7 +303,7 @@ namespace BackupScheduler {
             try
             {
                 // Ensure dir is created
-                bRetVal = Win32.MakeSureDirectoryPathExists( Path.GetDirectoryName( strFilePath ) ) > 0;
+                bRetVal = Win32.MakeSureDirectoryPathExists( strFilePath ) > 0;
             }
             catch(Exception e)
             {
@@ -1090,11 +1087,10 @@ namespace BackupScheduler {
 						
                             // Finished file copies so close and copy zip file to dest
                             zipWriter.Close();
-                            // File.Delete does not throw when the file is missing, but it does
-                            // throw when the folder is missing. On a first run into a new folder,
-                            // that throw fails the backup before ForceCreationOfZipDir is reached.
-                            System.IO.File.Delete( strZipFile );
+                            // The folder is created first, because File.Delete throws when the
+                            // folder is missing.
                             ForceCreationOfZipDir( strZipFile );
+                            System.IO.File.Delete( strZipFile );
                             System.IO.File.Copy( strTempFile, strZipFile, true );
 
                             bRetVal = true;
@@ -1279,8 +1275,8 @@ namespace BackupScheduler {
                 strTodaysFile = configItem.GetTodaysRevolvingBackupName();
 
                 // The monthly rotation works the same way with RevolvingKeepNumPrevMonths slots.
-                // If that value is 1 or less, the loop does not run and strTemp stays empty, so
-                // the copy to slot 1 throws and the revolve time is not stored.
+                // With one slot kept the loop does not run and slot 1 simply receives the copy.
+                strTemp = configItem.GetMonthlyRevolvingBackupName( 1 );
                 for ( int i=configItem.RevolvingKeepNumPrevMonths-1; i>=1; i-- )
                 {
                     strDest = configItem.GetMonthlyRevolvingBackupName( i+1 );

@@ -1011,6 +1011,12 @@ namespace BackupScheduler
 			m_btnRemoveSourceDir.Enabled = (m_listSourceDirectories.SelectedItems.Count > 0);
 		}
 
+		private void ConfigurationForm_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			m_bDragging = true;
+			m_ptDragStartOffset = new Point(Location.X - Control.MousePosition.X, Location.Y - Control.MousePosition.Y);
+		}
+
 		private void ConfigurationForm_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			if (e.Button == MouseButtons.Left && m_bDragging)
@@ -1520,7 +1526,10 @@ namespace BackupScheduler
 						}
 					}
 				}
-				else if(m_listSourceFiles.Items.Count == 0 && m_listSourceDirectories.Items.Count == 0)
+
+				// The source check runs after the whole chain, so it also follows a passed zip
+				// base directory check.
+				if(bSuccess && m_listSourceFiles.Items.Count == 0 && m_listSourceDirectories.Items.Count == 0)
 				{
 					MessageBox.Show("You have not specified any files or directories to backup!", Application.ProductName);
 					m_listSourceDirectories.Focus();

@@ -96,6 +96,41 @@ namespace BackupScheduler
 
 		#endregion
 
+		#region Constructors
+
+		/// <summary>
+		/// A new profile: enabled, no sources, no active days, daily at the current time, never
+		/// backed up.
+		/// </summary>
+		public ConfigurationItem()
+		{
+			m_strName = "";
+			m_bEnabled = true;
+			m_strDestDir = "";
+			m_strDestZip = "";
+			m_ExcludeExtMap = new Hashtable();
+			m_ActiveDaysMap = new Hashtable();
+			m_dtScheduledTime = DateTime.Now;
+			m_nFrequencyUnits = FrequencyUnits.eDays;
+			m_nFrequency = 1;
+			m_strZipBaseDir = "";
+			m_strSourceFileArray = new StringArrayList();
+			m_dirInfoArrayList = new DirectoryInformationArrayList();
+			m_strEmailAddress = "";
+			m_nRevolvingMonthDay = 1;
+			m_nRevolvingKeepNumPrevMonths = 6;
+			m_nNumErrors = -1;
+			ClearLastBackedUpTime();
+			DateTimeUtils.SetToNull(ref m_dtNextScheduledTime);
+		}
+
+		public ConfigurationItem(SerializationInfo info, StreamingContext ctxt)
+		{
+			SetObjectData(info, ctxt);
+		}
+
+		#endregion
+
 		#region Properties
 
 		public string Name
@@ -1140,6 +1175,160 @@ namespace BackupScheduler
 			}
 
 			return bResult;
+		}
+
+		/// <summary>
+		/// Reads back what WriteDataToINIFile writes in the section named after the profile:
+		/// ActiveDays ("Mon,Tue"), ScheduledTime ("HHmm"), DestDir or DestZipLoc, ExcludeExts
+		/// ("tmp,bak") and Frequency. False when the time or the destination is missing or a
+		/// value cannot be read.
+		/// </summary>
+		public bool InitializeDataFromINIFile(string strINIFile)
+		{
+			bool		bResult = false;
+			string		strTemp = "";
+			DayOfWeek	nDay = DayOfWeek.Sunday;
+
+			try
+			{
+				m_ActiveDaysMap = new Hashtable();
+				GetPrivateProfileString(m_strName, IDS_ACTIVEDAYS_VALUE, "", ref strTemp, strINIFile);
+				foreach(string strDay in strTemp.Split(','))
+				{
+					if(strDay.Trim().Length == 0)
+					{
+						continue;
+					}
+					if(ParseWeekDayString(strDay, ref nDay) == false)
+					{
+						throw new Exception(String.Format("Cannot read the ActiveDays value in the '{0}' section of the INI file.", m_strName));
+					}
+					m_ActiveDaysMap[nDay] = 1;
+				}
+
+				GetPrivateProfileString(m_strName, IDS_SCHEDULEDTIME_VALUE, "", ref strTemp, strINIFile);
+				m_dtScheduledTime = DateTime.ParseExact(strTemp.Trim(), "HHmm", System.Globalization.CultureInfo.InvariantCulture);
+
+				if(GetPrivateProfileString(m_strName, IDS_DESTZIPLOC_VALUE, "", ref strTemp, strINIFile) > 0)
+				{
+					m_DestinationType = DestinationType.eZipFile;
+					m_strDestZip = strTemp;
+				}
+				else if(GetPrivateProfileString(m_strName, IDS_DESTDIR_VALUE, "", ref strTemp, strINIFile) > 0)
+				{
+					m_DestinationType = DestinationType.eDirectory;
+					m_strDestDir = strTemp;
+				}
+				else
+				{
+					throw new Exception(String.Format("Cannot read the DestDir or DestZipLoc value in the '{0}' section of the INI file.", m_strName));
+				}
+
+				m_ExcludeExtMap = new Hashtable();
+				GetPrivateProfileString(m_strName, IDS_EXCLUDEEXTS_VALUE, "", ref strTemp, strINIFile);
+				foreach(string strExt in strTemp.Split(','))
+				{
+					if(strExt.Trim().Length > 0)
+					{
+						m_ExcludeExtMap[strExt.Trim()] = 1;
+					}
+				}
+
+				GetPrivateProfileString(m_strName, IDS_FREQUENCY_VALUE, "", ref strTemp, strINIFile);
+				m_nFrequency = Int32.Parse(strTemp.Trim());
+
+				bResult = true;
+			}
+			catch(Exception e)
+			{
+				if(MainForm.GetTraceSwitch().TraceError == true)
+				{
+					Trace.WriteLine(e.Message + e.StackTrace);
+				}
+			}
+
+			return bResult;
+		}
+
+		/// <summary>
+		/// Sets NextScheduledTime: null when disabled or without an active day. Otherwise the slot
+		/// after the last backup (today at the scheduled time if never backed up), moved on to the
+		/// first active day. A slot kMAXLATERUNMINS or more minutes past is missed, and the first
+		/// slot after now is taken instead.
+		/// </summary>
+		public void CalculateNextScheduledTime()
+		{
+			DateTime	dtNow = DateTime.Now;
+			DateTime	dtNext;
+
+			if((m_bEnabled == false) || (ActiveDayCount() == 0))
+			{
+				DateTimeUtils.SetToNull(ref m_dtNextScheduledTime);
+				return;
+			}
+
+			if(DateTimeUtils.IsNull(m_dtLastBackedupTime))
+			{
+				dtNext = MoveToActiveDay(AtScheduledTime(dtNow));
+			}
+			else
+			{
+				dtNext = NextSlot(m_dtLastBackedupTime);
+			}
+
+			if(dtNow >= dtNext.AddMinutes(kMAXLATERUNMINS))
+			{
+				while(dtNext <= dtNow)
+				{
+					dtNext = NextSlot(dtNext);
+				}
+			}
+
+			m_dtNextScheduledTime = dtNext;
+		}
+
+		/// <summary>
+		/// dt plus the frequency (at the scheduled time for days and weeks), moved on to the first
+		/// active day.
+		/// </summary>
+		private DateTime NextSlot(DateTime dt)
+		{
+			// A frequency below 1 would never move on.
+			int nFrequency = Math.Max(m_nFrequency, 1);
+
+			switch(m_nFrequencyUnits)
+			{
+				case FrequencyUnits.eHours:
+					dt = dt.AddHours(nFrequency);
+					break;
+				case FrequencyUnits.eWeeks:
+					dt = AtScheduledTime(dt.AddDays(7 * nFrequency));
+					break;
+				default:
+					dt = AtScheduledTime(dt.AddDays(nFrequency));
+					break;
+			}
+
+			return MoveToActiveDay(dt);
+		}
+
+		/// <summary>
+		/// dt itself on an active day, else the scheduled time of the next active day. Call only
+		/// with at least one active day.
+		/// </summary>
+		private DateTime MoveToActiveDay(DateTime dt)
+		{
+			while(IsActiveDay(dt.DayOfWeek) == false)
+			{
+				dt = AtScheduledTime(dt.AddDays(1));
+			}
+
+			return dt;
+		}
+
+		private DateTime AtScheduledTime(DateTime dt)
+		{
+			return dt.Date.AddHours(m_dtScheduledTime.Hour).AddMinutes(m_dtScheduledTime.Minute);
 		}
 
 		#endregion

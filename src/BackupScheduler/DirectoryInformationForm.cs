@@ -324,6 +324,12 @@ namespace BackupScheduler
 			}		
 		}
 
+		private void DirectoryInformationForm_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			m_bDragging = true;
+			m_ptDragStartOffset = new System.Drawing.Point(Location.X - MousePosition.X, Location.Y - MousePosition.Y);
+		}
+
 		private void DirectoryInformationForm_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			if((e.Button == MouseButtons.Left) && m_bDragging)

@@ -272,8 +272,10 @@ namespace BackupScheduler
 			this.m_btnHelp = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 
+			this.m_systemTray.ContextMenu = this.m_systemTrayMenu;
 			this.m_systemTray.Text = "";
 			this.m_systemTray.Visible = true;
+			this.m_systemTray.DoubleClick += new System.EventHandler(this.m_systemTray_DoubleClick);
 
 			this.m_systemTrayMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 				this.m_miOpenBackupManager,
@@ -505,7 +507,7 @@ namespace BackupScheduler
 					CheckIfBackupsDue();
 					break;
 
-				case Win32.WM_SYSCOMMAND:
+				case (int)Win32.SystemMessages.WM_SYSCOMMAND:
 					if( (int)msg.WParam == IDC_ABOUT )
 					{
 						DisplayAboutBox();
@@ -741,6 +743,71 @@ namespace BackupScheduler
 			CheckIfBackupsDue();
 		}
 
+		private void MainForm_Load(object sender, System.EventArgs e)
+		{
+			License license = null;
+
+			try
+			{
+				// An expired evaluation asks for a key; without a valid one the program closes
+				if ( s_License.Valid == false )
+				{
+					if ( BackupScheduler.License.PurchaseBackupScheduler( out license ) == false || license == null || license.Valid == false )
+					{
+						MainForm.WriteLogInfoMessage( "No valid license, Backup Scheduler closing" );
+						Close();
+						return;
+					}
+					s_License = license;
+				}
+
+				// LoadDocument clears this (and exits) when the saved profiles cannot be read
+				m_bSaveDocumentOnShutdown = true;
+				LoadDocument();
+				if ( m_bSaveDocumentOnShutdown == false )
+				{
+					return;
+				}
+
+				m_backupManager = new BackupManager( this );
+				UpdateSystemTrayIcon();
+				ToolTip = Application.ProductName;
+				ShowHideEvaluationLabel();
+				PrepareSystemMenu();
+
+				// Close and minimize areas at the top right of the borderless form
+				m_rectCloseButton    = new Rectangle( ClientSize.Width - 36, 8, 24, 24 );
+				m_rectMinimizeButton = new Rectangle( ClientSize.Width - 64, 8, 24, 24 );
+
+				SplashForm.ShowSplashScreen( this );
+				SplashForm.WaitForClose();
+
+				m_timer.Interval = m_document.OptionsData.TimerInterval * 1000;
+				m_timer.Start();
+
+				// What WM_DISPLAYFORMATTHENCHECKSCHEDULE (0x0401) does, once the window is up
+				BeginInvoke( new MethodInvoker( delegate
+				{
+					DisplayFormAccordingToSaveRegistrySettings();
+					CheckIfBackupsDue();
+				} ) );
+			}
+			catch ( System.Exception ex )
+			{
+				if ( MainForm.GetTraceSwitch().TraceError == true )
+				{
+					Trace.WriteLine( ex.Message + ex.StackTrace );
+				}
+			}
+		}
+
+		private void MainForm_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			m_ptClickDown = new Point( e.X, e.Y );
+			m_bDragging = true;
+			m_ptDragStartOffset = new Point( Location.X - Control.MousePosition.X, Location.Y - Control.MousePosition.Y );
+		}
+
 		private void MainForm_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			if ( e.Button == MouseButtons.Left && m_bDragging == true )
@@ -957,6 +1024,7 @@ namespace BackupScheduler
 					{
 						m_document.ConfigurationData.RemoveConfiguration( item );
 						OnUpdate();
+						SaveDocument( m_document, m_document.FileName );
 					}
 				}
 			}

@@ -221,6 +221,49 @@ namespace BackupScheduler
 			}
 		}
 
+		private void ProgressForm_Load(object sender, System.EventArgs e)
+		{
+			// Text areas above the bar and as wide as it; the close area sits at the top right of the borderless form
+			m_rectConfig      = new Rectangle(m_progressBar.Left, 36, m_progressBar.Width, 28);
+			m_rectProgress    = new Rectangle(m_progressBar.Left, 76, m_progressBar.Width, 20);
+			m_rectFileName    = new Rectangle(m_progressBar.Left, 100, m_progressBar.Width, 36);
+			m_rectInfo        = Rectangle.Union(m_rectProgress, m_rectFileName);
+			m_rectCloseButton = new Rectangle(ClientSize.Width - 36, 8, 24, 24);
+		}
+
+		private void ProgressForm_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			m_ptClickDown = new Point(e.X, e.Y);
+			m_bDragging = true;
+			m_ptDragStartOffset = new Point(Location.X - Control.MousePosition.X, Location.Y - Control.MousePosition.Y);
+		}
+
+		private void ProgressForm_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
+		{
+			if (m_bFirstPaint)
+			{
+				m_bFirstPaint = false;
+				m_fontConfig = new Font("Microsoft Sans Serif", 12F, FontStyle.Bold);
+				m_brushConfig = new SolidBrush(Color.Black);
+				m_formatConfig = new StringFormat();
+				m_formatConfig.Alignment = StringAlignment.Center;
+				m_formatConfig.LineAlignment = StringAlignment.Center;
+				m_fontProgress = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular);
+				m_brushProgress = new SolidBrush(Color.Black);
+				m_formatProgress = new StringFormat();
+				m_formatProgress.Alignment = StringAlignment.Center;
+				m_fontFileName = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular);
+				m_brushFileName = new SolidBrush(Color.Navy);
+				m_formatFileName = new StringFormat();
+				m_formatFileName.Alignment = StringAlignment.Center;
+				m_formatFileName.Trimming = StringTrimming.EllipsisPath;
+			}
+
+			e.Graphics.DrawString(m_strConfigText, m_fontConfig, m_brushConfig, m_rectConfig, m_formatConfig);
+			e.Graphics.DrawString(m_strProgressText, m_fontProgress, m_brushProgress, m_rectProgress, m_formatProgress);
+			e.Graphics.DrawString(m_strFileName, m_fontFileName, m_brushFileName, m_rectFileName, m_formatFileName);
+		}
+
     private void m_btnAbort_Click(object sender, System.EventArgs e)
     {
       OnAbort();
