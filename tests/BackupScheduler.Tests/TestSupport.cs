@@ -178,6 +178,12 @@ namespace BackupScheduler.Tests
 		public static string Texts(Control control)
 		{
 			string strText = "";
+			// Mono's MessageBox draws its message itself, keeping it in this field, not in a control
+			FieldInfo message = control.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (message != null)
+			{
+				strText = message.GetValue(control) + " ";
+			}
 			foreach (Control child in control.Controls)
 			{
 				strText += child.Text + " " + Texts(child);
