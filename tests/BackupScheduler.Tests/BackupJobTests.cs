@@ -182,24 +182,17 @@ namespace BackupScheduler.Tests
 			Assert.NotEqual(IntPtr.Zero, form.List.Handle);
 			Assert.True(form.List.SelectRowByTag(item));
 
-			Press(form, "m_btnForceBackup");
+			Test.Click(form, "m_btnForceBackup");
 
 			Assert.True(File.Exists(Path.Combine(strDest, Path.GetFileName(strSource), "a.txt")));
 			Assert.True((DateTime.Now - item.LastBackedUpTime).TotalMinutes < 1);
 
-			Press(form, "m_btnClearLastBackedUp");
+			Test.Click(form, "m_btnClearLastBackedUp");
 
 			Assert.True(DateTimeUtils.IsNull(item.LastBackedUpTime));
 			Assert.Equal(DateTime.Today.AddHours(item.ScheduledTime.Hour).AddMinutes(item.ScheduledTime.Minute), item.NextScheduledTime);
 			form.Reload();
 			Assert.True(DateTimeUtils.IsNull(form.Document.ConfigurationData.GetConfiguration(0).LastBackedUpTime));
-		}
-
-		private static void Press(Form form, string strButton)
-		{
-			Button button = (Button)Test.Field(form, strButton);
-			Assert.True(button.Enabled);
-			typeof(Button).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
 		}
 
 		[Fact]

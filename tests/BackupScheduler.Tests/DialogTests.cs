@@ -34,7 +34,7 @@ namespace BackupScheduler.Tests
 			Assert.Equal(new[] { "Beta", "Gamma", "Alpha" }, Column(list, 0));
 
 			list.SelectRowByTag(alpha);
-			Handle(form, typeof(MainForm), "m_btnClearLastBackedUp_Click");
+			Test.Click(form, "m_btnClearLastBackedUp");
 
 			Assert.Same(alpha, form.GetSelectedConfiguration());
 			Assert.Equal("Never", list.SelectedItems[0].SubItems[2].Text);
@@ -81,7 +81,7 @@ namespace BackupScheduler.Tests
 					return true;
 				}))
 				{
-					Handle(dlg, typeof(ConfigurationForm), "m_btnAddSourceDir_Click");
+					Test.Click(dlg, "m_btnAddSourceDir");
 				}
 				Test.Click(dlg, "m_btnOK");
 
@@ -118,7 +118,7 @@ namespace BackupScheduler.Tests
 				return true;
 			}))
 			{
-				Handle(form, typeof(MainForm), "m_btnOptions_Click");
+				Test.Click(form, "m_btnOptions");
 			}
 			Timer timer = (Timer)form.Get("m_timer");
 			timer.Stop();
@@ -134,11 +134,6 @@ namespace BackupScheduler.Tests
 		private static Control Control(Form form, string strField)
 		{
 			return (Control)Test.Field(form, strField);
-		}
-
-		private static void Handle(object form, Type type, string strHandler)
-		{
-			type.GetMethod(strHandler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
 		}
 
 		private static string[] Column(ListView list, int nCol)

@@ -96,7 +96,7 @@ namespace BackupScheduler.Tests
 				}
 				else
 				{
-					strMessage += MailTests.MessageText(dlg);
+					strMessage += Test.MessageText(dlg);
 					dlg.Close();
 				}
 				return true;

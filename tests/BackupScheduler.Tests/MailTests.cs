@@ -10,19 +10,6 @@ namespace BackupScheduler.Tests
 {
 	public class MailTests
 	{
-		/// <summary>The text of a Mono message box, which draws it rather than holding it in a control.</summary>
-		internal static string MessageText(Form form)
-		{
-			try
-			{
-				return (string)Test.Field(form, "msgbox_text");
-			}
-			catch (MissingFieldException)
-			{
-				return DialogAnswerer.Texts(form);
-			}
-		}
-
 		/// <summary>Points the MAPI stand-in at a fresh outbox for the duration of a test.</summary>
 		private sealed class Outbox : IDisposable
 		{
@@ -78,7 +65,7 @@ namespace BackupScheduler.Tests
 				TestMainForm.Fresh();
 				string strMessage = "";
 				using (OptionsForm dlg = new OptionsForm())
-				using (new DialogAnswerer(delegate(Form box) { strMessage += MessageText(box); box.Close(); return true; }))
+				using (new DialogAnswerer(delegate(Form box) { strMessage += Test.MessageText(box); box.Close(); return true; }))
 				{
 					dlg.OptionsData = new OptionsData();
 					dlg.OptionsData.UseMAPI = false;

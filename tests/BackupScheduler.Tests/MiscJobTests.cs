@@ -24,9 +24,9 @@ namespace BackupScheduler.Tests
 			Assert.True(form.List.SelectRowByTag(removed));
 
 			string strAsked = null;
-			using (new DialogAnswerer(delegate(Form box) { strAsked = MessageText(box); box.DialogResult = DialogResult.Yes; return true; }))
+			using (new DialogAnswerer(delegate(Form box) { strAsked = Test.MessageText(box); box.DialogResult = DialogResult.Yes; return true; }))
 			{
-				Press(form, "m_btnRemove");
+				Test.Click(form, "m_btnRemove");
 			}
 			Assert.Single(form.List.Items);
 			Assert.Equal("Are you sure that you want to remove the 'Removed' profile ?", strAsked);
@@ -35,20 +35,6 @@ namespace BackupScheduler.Tests
 			Assert.Equal(1, form.Document.ConfigurationData.Count);
 			Assert.Equal("Kept", form.Document.ConfigurationData.GetConfiguration(0).Name);
 			Assert.False(File.Exists(strLog));
-		}
-
-		/// <summary>Raises a button's Click as a click does; Mono's PerformClick does nothing on a window not shown.</summary>
-		public static void Press(Form form, string strButton)
-		{
-			Button button = (Button)Test.Field(form, strButton);
-			Assert.True(button.Enabled);
-			typeof(Button).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
-		}
-
-		/// <summary>Mono's message box paints its text instead of holding it in a child control.</summary>
-		public static string MessageText(Form box)
-		{
-			return (string)Test.Field(box, "msgbox_text");
 		}
 	}
 
@@ -83,7 +69,7 @@ namespace BackupScheduler.Tests
 				((TextBox)Test.Field(dlg, "m_editFeedbackMessage")).Text = "It works well.";
 				using (new DialogAnswerer(delegate(Form box)
 				{
-					strSent = ProfileRemovalTests.MessageText(box);
+					strSent = Test.MessageText(box);
 					strMail = string.Join("", Directory.GetFiles(strOutbox).Select(File.ReadAllText));
 					strZip = strMail.Split('\n').Where(line => line.StartsWith("Attachment: ")).Select(line => line.Substring(12)).Single();
 					entries = ZipEntryNames(strZip);
@@ -181,7 +167,7 @@ namespace BackupScheduler.Tests
 				Assert.Equal("alpha", File.ReadAllText(strTarget));
 
 				string strError = null;
-				using (new DialogAnswerer(delegate(Form box) { strError = ProfileRemovalTests.MessageText(box); box.Close(); return true; }))
+				using (new DialogAnswerer(delegate(Form box) { strError = Test.MessageText(box); box.Close(); return true; }))
 				{
 					Assert.Equal(ArchiveReader.m_cnExtractFileNotFound, reader.Extract("none.txt", strTarget + "2"));
 				}

@@ -97,10 +97,19 @@ namespace BackupScheduler.Tests
 			return method.Invoke(obj, args);
 		}
 
-		/// <summary>Clicks a form's button handler the way a click does.</summary>
+		/// <summary>Raises a button's Click as a click does (Mono's PerformClick does nothing on a window not shown).</summary>
 		public static void Click(object form, string strButton)
 		{
-			((Button)Field(form, strButton)).PerformClick();
+			Button button = (Button)Field(form, strButton);
+			Assert.True(button.Enabled);
+			Call(button, "OnClick", EventArgs.Empty);
+		}
+
+		/// <summary>The text of a message box: Mono's draws it itself, keeping it in a field, not in a control.</summary>
+		public static string MessageText(Form form)
+		{
+			FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+			return message != null ? (string)message.GetValue(form) : DialogAnswerer.Texts(form);
 		}
 
 		/// <summary>A profile backing up the given folders (recursive) to a folder or a zip, due now.</summary>
@@ -161,7 +170,7 @@ namespace BackupScheduler.Tests
 				{
 					if (form.Visible && form.Modal && !(form is MainForm))
 					{
-						Seen.Add(form.Text + ": " + Texts(form));
+						Seen.Add(form.Text + ": " + Test.MessageText(form));
 						m_answer(form);
 						break;
 					}
@@ -178,12 +187,6 @@ namespace BackupScheduler.Tests
 		public static string Texts(Control control)
 		{
 			string strText = "";
-			// Mono's MessageBox draws its message itself, keeping it in this field, not in a control
-			FieldInfo message = control.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-			if (message != null)
-			{
-				strText = message.GetValue(control) + " ";
-			}
 			foreach (Control child in control.Controls)
 			{
 				strText += child.Text + " " + Texts(child);
