@@ -10,30 +10,6 @@ namespace BackupScheduler.Tests
 {
 	public class MailTests
 	{
-		/// <summary>Points the MAPI stand-in at a fresh outbox for the duration of a test.</summary>
-		private sealed class Outbox : IDisposable
-		{
-			public readonly string Dir = Test.TempDir();
-			private readonly string m_strOld = Environment.GetEnvironmentVariable("MAPI_OUTBOX");
-
-			public Outbox()
-			{
-				Environment.SetEnvironmentVariable("MAPI_OUTBOX", Dir);
-			}
-
-			public string[] Mails()
-			{
-				string[] files = Directory.GetFiles(Dir);
-				Array.Sort(files);
-				return Array.ConvertAll(files, File.ReadAllText);
-			}
-
-			public void Dispose()
-			{
-				Environment.SetEnvironmentVariable("MAPI_OUTBOX", m_strOld);
-			}
-		}
-
 		[Fact]
 		public void TestMailFromOptionsArrivesAtTheSmtpServer()
 		{

@@ -52,9 +52,7 @@ namespace BackupScheduler.Tests
 				Test.Write(strProgramLog, "program log");
 			}
 
-			string strOutbox = Test.TempDir();
-			string strOldOutbox = Environment.GetEnvironmentVariable("MAPI_OUTBOX");
-			Environment.SetEnvironmentVariable("MAPI_OUTBOX", strOutbox);
+			Outbox outbox = new Outbox();
 			OptionsData options = new OptionsData();
 			options.SenderEMail = "user@example.com";
 			options.UseMAPI = true;
@@ -70,7 +68,7 @@ namespace BackupScheduler.Tests
 				using (new DialogAnswerer(delegate(Form box)
 				{
 					strSent = Test.MessageText(box);
-					strMail = string.Join("", Directory.GetFiles(strOutbox).Select(File.ReadAllText));
+					strMail = string.Join("", outbox.Mails());
 					strZip = strMail.Split('\n').Where(line => line.StartsWith("Attachment: ")).Select(line => line.Substring(12)).Single();
 					entries = ZipEntryNames(strZip);
 					box.Close();
@@ -87,7 +85,7 @@ namespace BackupScheduler.Tests
 				{
 					File.Delete(strProgramLog);
 				}
-				Environment.SetEnvironmentVariable("MAPI_OUTBOX", strOldOutbox);
+				outbox.Dispose();
 			}
 
 			Assert.Equal("Feedback message has been sent.", strSent);

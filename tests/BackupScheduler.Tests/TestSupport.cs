@@ -200,4 +200,28 @@ namespace BackupScheduler.Tests
 			m_timer.Dispose();
 		}
 	}
+
+	/// <summary>Points the MAPI stand-in at a fresh outbox for the duration of a test.</summary>
+	public sealed class Outbox : IDisposable
+	{
+		public readonly string Dir = Test.TempDir();
+		private readonly string m_strOld = Environment.GetEnvironmentVariable("MAPI_OUTBOX");
+
+		public Outbox()
+		{
+			Environment.SetEnvironmentVariable("MAPI_OUTBOX", Dir);
+		}
+
+		public string[] Mails()
+		{
+			string[] files = Directory.GetFiles(Dir);
+			Array.Sort(files);
+			return Array.ConvertAll(files, File.ReadAllText);
+		}
+
+		public void Dispose()
+		{
+			Environment.SetEnvironmentVariable("MAPI_OUTBOX", m_strOld);
+		}
+	}
 }
