@@ -178,7 +178,6 @@ namespace BackupScheduler
 			// 
 			// m_btnOK
 			// 
-			this.m_btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.m_btnOK.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.m_btnOK.Location = new System.Drawing.Point(704, 576);
 			this.m_btnOK.Name = "m_btnOK";
@@ -1099,6 +1098,7 @@ namespace BackupScheduler
 					m_listSourceFiles.SelectRowByTag(strFirst);
 				}
 			}
+			dlg.Dispose();
 
 			Visible = true;
 		}
@@ -1140,6 +1140,7 @@ namespace BackupScheduler
 					EnableWindows();
 					m_listSourceDirectories.SelectRowByTag(dirInfo);
 				}
+				dlg.Dispose();
 				Visible = true;
 
 			}
@@ -1244,6 +1245,7 @@ namespace BackupScheduler
 						EnableWindows();
 						m_listSourceDirectories.SelectRowByTag(dirInfo);
 					}
+					dlg.Dispose();
 				}
 				Visible = true;
 
@@ -1273,6 +1275,7 @@ namespace BackupScheduler
 			{
 				m_editDestZip.Text = dlg.FileName;
 			}
+			dlg.Dispose();
 
 			Visible = true;
 		}
@@ -1472,8 +1475,8 @@ namespace BackupScheduler
 
 			try
 			{
-				// The checks form one else-if chain. Only the first failing check is reported, and
-				// each later check runs only when all earlier ones passed.
+				// Only the first failing check is reported: the name and destination checks form one
+				// else-if chain, and the source check follows it when all of them passed.
 				if(m_editName.Text.Trim().Length == 0)
 				{
 					MessageBox.Show("Please provide a Profile name!", Application.ProductName);
@@ -1543,9 +1546,8 @@ namespace BackupScheduler
 				}
 				else
 				{
-					// The OK button carries DialogResult.OK. Resetting the result to None keeps
-					// the dialog open after a failed check, so the user can correct the field that
-					// has focus.
+					// The OK button has no DialogResult of its own, so None keeps the dialog open
+					// after a failed check, and the user can correct the field that has focus.
 					DialogResult = DialogResult.None;
 				}
 			}

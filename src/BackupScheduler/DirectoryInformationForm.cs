@@ -147,7 +147,6 @@ namespace BackupScheduler
 			// 
 			// m_btnOK
 			// 
-			this.m_btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.m_btnOK.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.m_btnOK.Font = new System.Drawing.Font("Gill Sans MT", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			this.m_btnOK.Location = new System.Drawing.Point(418, 202);
@@ -310,7 +309,7 @@ namespace BackupScheduler
 				}
 				else
 				{
-					// None overrides the button's own DialogResult of OK, so the dialog stays open
+					// The OK button has no DialogResult of its own, so None keeps the dialog open
 					// for the user to edit the exclude list.
 					DialogResult = DialogResult.None;
 				}

@@ -42,59 +42,79 @@ namespace BackupScheduler.Tests
 		}
 
 		[Fact]
-		public void ProfileDialogRefusesAMissingNameAndMissingSourcesAndTakesACompleteProfile()
+		public void AddProfileKeepsBothDialogsOpenAfterAFailedCheckAndSavesTheCorrectedProfile()
 		{
 			string strSource = Test.TempDir(), strDest = Test.TempDir();
-			TestMainForm.Fresh();
-			ConfigurationItem item = new ConfigurationItem();
-			ConfigurationForm dlg = new ConfigurationForm();
-			dlg.Configuration = item;
-			dlg.Show();
-			using (dlg)
+			TestMainForm form = TestMainForm.Fresh();
+			int nStep = 0;
+			// Each step acts once on the dialog it expects; message boxes are closed. Clicks are
+			// posted so that they run in the dialog's own loop, where the next tick answers them.
+			Action<Form>[] steps =
 			{
-				using (DialogAnswerer answerer = new DialogAnswerer())
+				delegate(Form dlg) { },
+				delegate(Form dlg)
 				{
-					Test.Click(dlg, "m_btnOK");
-					Assert.Contains("Please provide a Profile name!", Assert.Single(answerer.Seen));
-					Assert.Equal(DialogResult.None, dlg.DialogResult);
-					Assert.True(dlg.Visible);
-
 					Control(dlg, "m_editName").Text = "Weekly";
 					((RadioButton)Control(dlg, "m_radioDestinationZipFile")).Checked = true;
 					Control(dlg, "m_editDestZip").Text = Path.Combine(strDest, "out.zip");
 					((RadioButton)Control(dlg, "m_radioPathRelative")).Checked = true;
 					Control(dlg, "m_editZipPathBaseDir").Text = strSource;
-					Test.Click(dlg, "m_btnOK");
-					Assert.Contains("You have not specified any files or directories to backup!", answerer.Seen.Last());
-					Assert.Equal(DialogResult.None, dlg.DialogResult);
-				}
-
-				((RadioButton)Control(dlg, "m_radioDestinationDirectory")).Checked = true;
-				Control(dlg, "m_editDestDir").Text = strDest + "/";
-				((CheckBox)Control(dlg, "m_checkMonday")).Checked = true;
-				((CheckBox)Control(dlg, "m_checkFriday")).Checked = true;
-				using (new DialogAnswerer(delegate(Form dir)
+				},
+				delegate(Form dlg)
+				{
+					((RadioButton)Control(dlg, "m_radioDestinationDirectory")).Checked = true;
+					Control(dlg, "m_editDestDir").Text = strDest + "/";
+					((CheckBox)Control(dlg, "m_checkMonday")).Checked = true;
+					((CheckBox)Control(dlg, "m_checkFriday")).Checked = true;
+				},
+				delegate(Form dir)
 				{
 					Control(dir, "m_editDirectory").Text = strSource;
 					((CheckBox)Control(dir, "m_checkRecursively")).Checked = true;
-					Test.Click(dir, "m_btnOK");
-					return true;
-				}))
+					((RadioButton)Control(dir, "m_radioExcludeExtensions")).Checked = true;
+					Control(dir, "m_editExcludeExtensions").Text = "*";
+				},
+				delegate(Form dir) { Control(dir, "m_editExcludeExtensions").Text = "log"; },
+				delegate(Form dlg) { },
+			};
+			string[] buttons = { "m_btnOK", "m_btnOK", "m_btnAddSourceDir", "m_btnOK", "m_btnOK", "m_btnOK" };
+			Type[] dialogs = { typeof(ConfigurationForm), typeof(ConfigurationForm), typeof(ConfigurationForm), typeof(DirectoryInformationForm), typeof(DirectoryInformationForm), typeof(ConfigurationForm) };
+			System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
+			using (new DialogAnswerer(delegate(Form dlg)
+			{
+				if (!(dlg is ConfigurationForm || dlg is DirectoryInformationForm))
 				{
-					Test.Click(dlg, "m_btnAddSourceDir");
+					messages.Add(Test.MessageText(dlg));
+					dlg.Close();
 				}
-				Test.Click(dlg, "m_btnOK");
-
-				Assert.Equal(DialogResult.OK, dlg.DialogResult);
-				Assert.Equal("Weekly", item.Name);
-				Assert.Equal(ConfigurationItem.DestinationType.eDirectory, item.DestinationTypeProperty);
-				Assert.Equal(strDest, item.DestDir);
-				Assert.Equal(1, item.DirInfoArrayList.Count);
-				Assert.Equal(strSource, item.DirInfoArrayList[0].Directory);
-				Assert.True(item.DirInfoArrayList[0].Recursive);
-				Assert.Equal(2, item.ActiveDayCount());
-				Assert.True(item.IsActiveDay(DayOfWeek.Monday) && item.IsActiveDay(DayOfWeek.Friday));
+				else if (nStep < steps.Length && dialogs[nStep].IsInstanceOfType(dlg))
+				{
+					steps[nStep](dlg);
+					string strButton = buttons[nStep++];
+					dlg.BeginInvoke(new MethodInvoker(delegate { Test.Click(dlg, strButton); }));
+				}
+				return true;
+			}))
+			{
+				Test.Click(form, "m_btnAdd");
 			}
+			Assert.Equal(steps.Length, nStep);
+			Assert.Equal(3, messages.Count);
+			Assert.Equal("Please provide a Profile name!", messages[0]);
+			Assert.Equal("You have not specified any files or directories to backup!", messages[1]);
+			Assert.StartsWith("You cannot use the wildcard *", messages[2]);
+
+			form.Reload();
+			ConfigurationItem item = form.Document.ConfigurationData.GetConfiguration(0);
+			Assert.Equal("Weekly", item.Name);
+			Assert.Equal(ConfigurationItem.DestinationType.eDirectory, item.DestinationTypeProperty);
+			Assert.Equal(strDest, item.DestDir);
+			Assert.Equal(1, item.DirInfoArrayList.Count);
+			Assert.Equal(strSource, item.DirInfoArrayList[0].Directory);
+			Assert.True(item.DirInfoArrayList[0].Recursive);
+			Assert.Equal("log", DirectoryInformation.GetExtensionsString(item.DirInfoArrayList[0].ExcludeExtensionsMap));
+			Assert.Equal(2, item.ActiveDayCount());
+			Assert.True(item.IsActiveDay(DayOfWeek.Monday) && item.IsActiveDay(DayOfWeek.Friday));
 		}
 
 		[Fact]

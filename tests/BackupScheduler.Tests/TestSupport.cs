@@ -166,14 +166,19 @@ namespace BackupScheduler.Tests
 			m_timer.Interval = 100;
 			m_timer.Tick += delegate
 			{
+				// The topmost modal window: a message box comes after the dialog that shows it
+				Form top = null;
 				foreach (Form form in Application.OpenForms)
 				{
 					if (form.Visible && form.Modal && !(form is MainForm))
 					{
-						Seen.Add(form.Text + ": " + Test.MessageText(form));
-						m_answer(form);
-						break;
+						top = form;
 					}
+				}
+				if (top != null)
+				{
+					Seen.Add(top.Text + ": " + Test.MessageText(top));
+					m_answer(top);
 				}
 			};
 			m_timer.Start();
