@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace BackupScheduler
 {
 	/// <summary>
-	/// Progress bar drawn in its own colours, solid or in blocks, with an optional text on top.
+	/// Progress bar drawn in its own colours.
 	/// </summary>
 	public class ColorProgressBar : Control
 	{
@@ -13,12 +13,9 @@ namespace BackupScheduler
 
 		protected Color			m_colorBar			= Color.FromArgb( 128, 255, 255 );
 		protected Color			m_colorBorder		= Color.Black;
-		protected FillStyles	m_fillStyle			= FillStyles.Solid;
 		protected int			m_nMinimum			= 0;
 		protected int			m_nMaximum			= 100;
 		protected int			m_nValue			= 0;
-		protected int			m_nStep				= 1;
-		protected string		m_strProgressText	= "";
 
 		public ColorProgressBar()
 		{
@@ -37,12 +34,6 @@ namespace BackupScheduler
 		{
 			get { return m_colorBorder; }
 			set { m_colorBorder = value; Invalidate(); }
-		}
-
-		public FillStyles FillStyle
-		{
-			get { return m_fillStyle; }
-			set { m_fillStyle = value; Invalidate(); }
 		}
 
 		public int Minimum
@@ -66,16 +57,23 @@ namespace BackupScheduler
 			set { m_nValue = Math.Max( m_nMinimum, Math.Min( m_nMaximum, value ) ); Invalidate(); }
 		}
 
+		/// <summary>
+		/// The designer code sets these three; the bar is always drawn solid, with no text, and
+		/// nothing reads the step.
+		/// </summary>
+		public FillStyles FillStyle
+		{
+			set { }
+		}
+
 		public int Step
 		{
-			get { return m_nStep; }
-			set { m_nStep = value; }
+			set { }
 		}
 
 		public string ProgressText
 		{
-			get { return m_strProgressText; }
-			set { m_strProgressText = ( value == null ) ? "" : value; Invalidate(); }
+			set { }
 		}
 
 		#endregion
@@ -87,40 +85,17 @@ namespace BackupScheduler
 			int nRange = m_nMaximum - m_nMinimum;
 			int nFill = ( nRange > 0 ) ? (int)( (long)rectInside.Width * ( m_nValue - m_nMinimum ) / nRange ) : 0;
 
-			using ( SolidBrush brushBar = new SolidBrush( m_colorBar ) )
+			if ( nFill > 0 )
 			{
-				if ( m_fillStyle == FillStyles.Solid )
+				using ( SolidBrush brushBar = new SolidBrush( m_colorBar ) )
 				{
-					if ( nFill > 0 )
-					{
-						g.FillRectangle( brushBar, rectInside.X, rectInside.Y, nFill, rectInside.Height );
-					}
-				}
-				else
-				{
-					// Blocks two thirds of the height wide with a two pixel gap
-					int nBlock = Math.Max( 4, rectInside.Height * 2 / 3 );
-					for ( int x = rectInside.X + 1; x < rectInside.X + nFill; x += nBlock + 2 )
-					{
-						g.FillRectangle( brushBar, x, rectInside.Y + 1, Math.Min( nBlock, rectInside.X + nFill - x ), rectInside.Height - 2 );
-					}
+					g.FillRectangle( brushBar, rectInside.X, rectInside.Y, nFill, rectInside.Height );
 				}
 			}
 
 			using ( Pen penBorder = new Pen( m_colorBorder ) )
 			{
 				g.DrawRectangle( penBorder, 0, 0, Width - 1, Height - 1 );
-			}
-
-			if ( m_strProgressText.Length > 0 )
-			{
-				using ( SolidBrush brushText = new SolidBrush( ForeColor ) )
-				using ( StringFormat format = new StringFormat() )
-				{
-					format.Alignment     = StringAlignment.Center;
-					format.LineAlignment = StringAlignment.Center;
-					g.DrawString( m_strProgressText, Font, brushText, ClientRectangle, format );
-				}
 			}
 			base.OnPaint( e );
 		}
