@@ -35,7 +35,7 @@ namespace BackupScheduler
 			try
 			{
 				string strKey = (string)MainForm.LocalUserRegistry.GetValue(kLICENSEKEYVALUE, "");
-				if (strKey.Length > 0 && LicenceServer.CheckKey(strKey))
+				if (strKey.Length > 0 && LicenseServer.CheckKey(strKey))
 				{
 					m_eType = LicenseType.eFull;
 					return;
@@ -129,7 +129,7 @@ namespace BackupScheduler
 			{
 				while (dlg.ShowDialog() == DialogResult.OK)
 				{
-					if (LicenceServer.CheckKey(dlg.Key.Trim()))
+					if (LicenseServer.CheckKey(dlg.Key.Trim()))
 					{
 						MainForm.LocalUserRegistry.SetValue(kLICENSEKEYVALUE, dlg.Key.Trim());
 						license = new License();

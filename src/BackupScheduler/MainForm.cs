@@ -501,12 +501,6 @@ namespace BackupScheduler
 			bool bDefaultWndProc = false;
 			switch ( msg.Msg )
 			{
-				case 0x0401:	// WM_DISPLAYFORMATTHENCHECKSCHEDULE
-
-					DisplayFormAccordingToSaveRegistrySettings();
-					CheckIfBackupsDue();
-					break;
-
 				case (int)Win32.SystemMessages.WM_SYSCOMMAND:
 					if( (int)msg.WParam == IDC_ABOUT )
 					{
@@ -619,6 +613,12 @@ namespace BackupScheduler
 				Update();
 				Activate();
 			}
+		}
+
+		protected void DisplayFormThenCheckSchedule()
+		{
+			DisplayFormAccordingToSaveRegistrySettings();
+			CheckIfBackupsDue();
 		}
 
 		private void MainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -785,12 +785,8 @@ namespace BackupScheduler
 				m_timer.Interval = m_document.OptionsData.TimerInterval * 1000;
 				m_timer.Start();
 
-				// What WM_DISPLAYFORMATTHENCHECKSCHEDULE (0x0401) does, once the window is up
-				BeginInvoke( new MethodInvoker( delegate
-				{
-					DisplayFormAccordingToSaveRegistrySettings();
-					CheckIfBackupsDue();
-				} ) );
+				// Once the window is up (0x0401 is Mono's own mouse-enter message, so no message is used)
+				BeginInvoke( new MethodInvoker( DisplayFormThenCheckSchedule ) );
 			}
 			catch ( System.Exception ex )
 			{

@@ -270,6 +270,13 @@ namespace BackupScheduler
 
 		public void PrintPreview()
 		{
+			try
+			{
+				m_browser.ExecWB(SHDocVw.OLECMDID.OLECMDID_PRINTPREVIEW, SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_PROMPTUSER, ref valMissing, ref valMissing);
+			}
+			catch (Exception)
+			{
+			}
 		}
 
 		public void CopyToClipboard()

@@ -7,8 +7,8 @@ using System.Windows.Forms;
 namespace AxSHDocVw
 {
 	/// <summary>
-	/// Navigate reads the file at once and makes a document of its text (none when the file
-	/// cannot be read); nothing is rendered. ExecWB does nothing: there is no printer here.
+	/// Navigate opens the file at once and makes a document (none when the file cannot be
+	/// read); nothing is rendered. ExecWB does nothing: there is no printer here.
 	/// </summary>
 	public class AxWebBrowser : Control, ISupportInitialize
 	{
@@ -42,7 +42,8 @@ namespace AxSHDocVw
 		public void Navigate(string strURL, ref object flags, ref object targetFrameName, ref object postData, ref object headers)
 		{
 			m_document = null;
-			m_document = new mshtml.HTMLDocument(File.ReadAllText(strURL));
+			File.OpenRead(strURL).Close();
+			m_document = new mshtml.HTMLDocument();
 		}
 
 		public void ExecWB(SHDocVw.OLECMDID cmdID, SHDocVw.OLECMDEXECOPT cmdexecopt, ref object pvaIn, ref object pvaOut)

@@ -3,7 +3,8 @@ namespace SHDocVw
 {
 	public enum OLECMDID
 	{
-		OLECMDID_PRINT = 6
+		OLECMDID_PRINT = 6,
+		OLECMDID_PRINTPREVIEW = 7
 	}
 
 	public enum OLECMDEXECOPT

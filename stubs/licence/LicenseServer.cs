@@ -2,7 +2,7 @@
 // cannot be reached here, so this stand-in refuses every key.
 namespace BackupScheduler
 {
-	public class LicenceServer
+	public class LicenseServer
 	{
 		/// <summary>
 		/// True when the server accepts strKey as a purchased licence key: never, here.

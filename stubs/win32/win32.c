@@ -70,7 +70,7 @@ static int commonprefix(const char *a, const char *b)
 		if ((!a[i] || a[i] == '\\') && (!b[i] || b[i] == '\\') && i > 0) n = i;
 		if (!a[i] || tolower((unsigned char)a[i]) != tolower((unsigned char)b[i])) break;
 	}
-	return n == 2 ? 3 : n;
+	return n == 2 && isalpha((unsigned char)a[0]) && a[1] == ':' ? 3 : n;	/* a drive "C:" keeps its '\' */
 }
 
 /* shlwapi: relative path from one path to another, in Windows form (".\sub\a.txt", "..\x"). */
@@ -297,30 +297,57 @@ typedef struct {
 
 #define SUCCESS_SUCCESS 0
 #define MAPI_E_FAILURE 2
+#define MAPI_E_ATTACHMENT_NOT_FOUND 11
 #define MAPI_E_INVALID_RECIPS 25
+
+/* Copies a file to a new one. Nonzero on success. */
+static int copyfile(const char *from, const char *to)
+{
+	char buf[65536], *p = unixpath(from);
+	FILE *in = fopen(p, "rb"), *out = in ? fopen(to, "wb") : NULL;
+	size_t n;
+	int ok = out != NULL;
+
+	free(p);
+	while (ok && (n = fread(buf, 1, sizeof buf, in)) > 0)
+		ok = fwrite(buf, 1, n, out) == n;
+	if (in && ferror(in)) ok = 0;
+	if (in) fclose(in);
+	if (out && fclose(out) != 0) ok = 0;
+	return ok;
+}
 
 /*
  * MAPI32: the default mail client is a host program. This one writes each message to a new
  * text file in the folder named by MAPI_OUTBOX (default $HOME/mapi-outbox):
  *   To: <address>          one line per recipient (Cc:/Bcc: for those classes)
  *   Subject: <subject>
- *   Attachment: <path>     one line per attached file
+ *   Attachment: <path>     one line per attached file: its copy in a folder named as the message
  *   <empty line>
  *   <body>
+ * As a mail client does, it takes each attachment into the message during the call, so the
+ * caller may delete its file afterwards; an attachment that cannot be read fails the call.
  */
 uint32_t MAPISendMail(uintptr_t session, uintptr_t uiParam, MapiMessage *msg, uint32_t flags, uint32_t reserved)
 {
 	static const char *classes[] = { "From", "To", "Cc", "Bcc" };
 	static unsigned counter = 0;
-	char dir[MAX_PATH * 4], name[MAX_PATH * 5];
+	char dir[MAX_PATH * 4], name[MAX_PATH * 5], copy[MAX_PATH * 7];
 	const char *env = getenv("MAPI_OUTBOX"), *home = getenv("HOME");
 	time_t now = time(NULL);
 	FILE *fp = NULL;
+	struct stat st;
 	uint32_t i;
-	int fd;
+	int fd, ok = 1;
 
 	if (!msg) return MAPI_E_FAILURE;
 	if (msg->recipCount == 0) return MAPI_E_INVALID_RECIPS;
+	for (i = 0; i < msg->fileCount; i++) {
+		char *p = unixpath(msg->files[i].pathName);
+		int readable = stat(p, &st) == 0 && S_ISREG(st.st_mode) && access(p, R_OK) == 0;
+		free(p);
+		if (!readable) return MAPI_E_ATTACHMENT_NOT_FOUND;
+	}
 	if (env && *env) snprintf(dir, sizeof dir, "%s/", env);
 	else snprintf(dir, sizeof dir, "%s/mapi-outbox/", home ? home : ".");
 	if (!MakeSureDirectoryPathExists(dir)) return MAPI_E_FAILURE;
@@ -337,8 +364,15 @@ uint32_t MAPISendMail(uintptr_t session, uintptr_t uiParam, MapiMessage *msg, ui
 		fprintf(fp, "%s: %s\n", classes[r->recipClass < 4 ? r->recipClass : 1], a);
 	}
 	fprintf(fp, "Subject: %s\n", msg->subject ? msg->subject : "");
-	for (i = 0; i < msg->fileCount; i++)
-		fprintf(fp, "Attachment: %s\n", msg->files[i].pathName ? msg->files[i].pathName : "");
+	name[strlen(name) - 4] = 0;	/* the attachments' folder: the message's name without ".txt" */
+	for (i = 0; i < msg->fileCount && ok; i++) {
+		MapiFileDesc *f = &msg->files[i];
+		const char *base = f->fileName && *f->fileName ? f->fileName : f->pathName, *s;
+		for (s = base; *s; s++) if (*s == '/' || *s == '\\') base = s + 1;
+		snprintf(copy, sizeof copy, "%s/%s", name, base);
+		ok = MakeSureDirectoryPathExists(copy) && copyfile(f->pathName, copy);
+		fprintf(fp, "Attachment: %s\n", copy);
+	}
 	fprintf(fp, "\n%s", msg->noteText ? msg->noteText : "");
-	return fclose(fp) == 0 ? SUCCESS_SUCCESS : MAPI_E_FAILURE;
+	return fclose(fp) == 0 && ok ? SUCCESS_SUCCESS : MAPI_E_FAILURE;
 }

@@ -68,6 +68,22 @@ namespace BackupScheduler.Tests
 			AssertExtracts(relative.DestZip, "sub/a.txt", dtWritten);
 		}
 
+		[Fact]
+		public void RelativePathsBelowAOneLetterTopFolderOrADriveStayBelowTheBase()
+		{
+			BackupManager manager = TestMainForm.Fresh().Manager;
+			Assert.Equal("src\\x.txt", Relative(manager, "/a/src", "/a/src/x.txt"));
+			Assert.Equal("src\\y.txt", Relative(manager, "C:\\src", "C:\\src\\y.txt"));
+		}
+
+		private static string Relative(BackupManager manager, string strBaseDir, string strFile)
+		{
+			StringArrayList files = new StringArrayList();
+			files.Add(strFile);
+			Assert.True(manager.ConvertFileListToRelativePaths(strBaseDir, ref files));
+			return files[0];
+		}
+
 		private static void AssertExtracts(string strZip, string strEntry, DateTime dtWritten)
 		{
 			string strOut = Path.Combine(Test.TempDir(), "a.txt");
@@ -227,6 +243,33 @@ namespace BackupScheduler.Tests
 			{
 				options.UseMAPI = bUseMAPI;
 				options.SMTPServer = strServer;
+			}
+		}
+
+		[Fact]
+		public void PointerEnteringTheWindowNeitherHidesItNorRunsADueBackup()
+		{
+			string strSource = Test.TempDir(), strDest = Test.TempDir();
+			Test.Write(Path.Combine(strSource, "a.txt"), "due");
+			TestMainForm form = TestMainForm.Fresh(Test.Profile("Due", strDest, false, strSource));
+			object oldVisible = MainForm.LocalUserRegistry.GetValue("MainFormVisible", 1);
+			MainForm.LocalUserRegistry.SetValue("MainFormVisible", 0);
+			try
+			{
+				// Shown as after the start, whose work TestMainForm has done already
+				form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, typeof(MainForm).GetMethod("MainForm_Load", BindingFlags.Instance | BindingFlags.NonPublic));
+				form.Show();
+				Message enter = Message.Create(form.Handle, 0x0401, IntPtr.Zero, IntPtr.Zero);	// Mono's mouse-enter
+				Test.Call(form, "WndProc", enter);
+
+				Assert.True(form.Visible);
+				Assert.Empty(Directory.GetFileSystemEntries(strDest));
+				Assert.True(form.RunDue());
+			}
+			finally
+			{
+				form.Close();
+				MainForm.LocalUserRegistry.SetValue("MainFormVisible", oldVisible);
 			}
 		}
 	}

@@ -82,7 +82,14 @@ namespace BackupScheduler.Tests
 				Assert.True(Mail.SendMail(new OptionsData(), "one@example.com; two@example.com", "The subject", "The body\nsecond line", attachments));
 
 				string strMail = Assert.Single(outbox.Mails());
-				Assert.Equal("To: one@example.com\nTo: two@example.com\nSubject: The subject\nAttachment: " + strAttachment + "\n\nThe body\nsecond line", strMail);
+				string strCopy = strMail.Split('\n')[3].Substring(12);
+				Assert.Equal("To: one@example.com\nTo: two@example.com\nSubject: The subject\nAttachment: " + strCopy + "\n\nThe body\nsecond line", strMail);
+				Assert.StartsWith(outbox.Dir, strCopy);
+				Assert.Equal("attached", File.ReadAllText(strCopy));
+
+				File.Delete(strAttachment);
+				Assert.False(Mail.SendMail(new OptionsData(), "one@example.com", "Gone", "", attachments));
+				Assert.Single(outbox.Mails());
 			}
 		}
 

@@ -68,15 +68,16 @@ namespace BackupScheduler.Tests
 				using (new DialogAnswerer(delegate(Form box)
 				{
 					strSent = Test.MessageText(box);
-					strMail = string.Join("", outbox.Mails());
-					strZip = strMail.Split('\n').Where(line => line.StartsWith("Attachment: ")).Select(line => line.Substring(12)).Single();
-					entries = ZipEntryNames(strZip);
 					box.Close();
 					return true;
 				}))
 				{
 					Test.Click(dlg, "m_btnFeedbackSend");
 				}
+				// The mail keeps its copy of the zip that OptionsForm has deleted
+				strMail = string.Join("", outbox.Mails());
+				strZip = strMail.Split('\n').Where(line => line.StartsWith("Attachment: ")).Select(line => line.Substring(12)).Single();
+				entries = ZipEntryNames(strZip);
 			}
 			finally
 			{
@@ -94,8 +95,8 @@ namespace BackupScheduler.Tests
 			Assert.Contains("User Message\n============\nIt works well.", strMail);
 			Assert.Contains(entries, name => name.EndsWith("Data.bsc"));
 			Assert.DoesNotContain(entries, name => name.EndsWith("BackupScheduler.log"));
-			Assert.EndsWith(".zip", strZip);
-			Assert.False(File.Exists(strZip));
+			Assert.StartsWith(outbox.Dir, strZip);
+			Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), Path.GetFileName(strZip))));
 		}
 
 		private static string[] ZipEntryNames(string strZip)
@@ -226,6 +227,24 @@ namespace BackupScheduler.Tests
 
 			browser.Dispose();
 			Assert.False(File.Exists(strSecond));
+		}
+
+		[Fact]
+		public void ClickOnAnElementRaisesCustomClickEventWithItsIdAndTag()
+		{
+			BackupScheduler.WebBrowser browser = new BackupScheduler.WebBrowser();
+			WebBrowserEventArgs clicked = null;
+			browser.CustomClickEvent += delegate(object sender, WebBrowserEventArgs e) { clicked = e; };
+			browser.Navigate(Test.Write(Path.Combine(Test.TempDir(), "page.htm"), "<html><body><a id=\"save\">Save</a></body></html>"));
+			mshtml.HTMLDocument document = (mshtml.HTMLDocument)Test.Field(browser, "m_docBrowser");
+
+			document.DeliverEvent("mouseover", "save", "A");
+			Assert.Null(clicked);
+			document.DeliverEvent("click", "save", "A");
+
+			Assert.Equal("save", clicked.ElementID);
+			Assert.Equal("A", clicked.ElementTag);
+			Assert.Null(((mshtml.HTMLWindow2)document.parentWindow).@event);
 		}
 	}
 }
