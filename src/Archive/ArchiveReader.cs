@@ -92,8 +92,9 @@ namespace Archive
 							{
 								long extractSize = 4096;
 								// The buffer is no larger than the entry, e.g. a 100-byte entry
-								// gets a 100-byte buffer and a 1 MB entry a 4096-byte one.
-								long blockSize = Math.Min(extractSize, entry.Size);
+								// gets a 100-byte buffer and a 1 MB entry a 4096-byte one. An
+								// entry whose size follows its data (-1 here) gets 4096 bytes.
+								long blockSize = (entry.Size < 0) ? extractSize : Math.Min(extractSize, entry.Size);
 
 								int nTotalSize = 0;
 								int nSize = 0;
@@ -167,7 +168,7 @@ namespace Archive
 					if (bFound)
 					{
 						long extractSize = 4096;
-						long blockSize = Math.Min(extractSize, entry.Size);
+						long blockSize = (entry.Size < 0) ? extractSize : Math.Min(extractSize, entry.Size);
 
 						int nTotalSize = 0;
 						int nSize = 0;
@@ -253,7 +254,7 @@ namespace Archive
 							using (FileStream fileStream = File.Create(strZipFileName))
 							{
 								long extractSize = 4096;
-								long blockSize = Math.Min(extractSize, entry.Size);
+								long blockSize = (entry.Size < 0) ? extractSize : Math.Min(extractSize, entry.Size);
 
 								int nTotalSize = 0;
 								int nSize = 0;

@@ -47,8 +47,12 @@ namespace Archive
 			m_zipStream						= new ZipOutputStream(m_zipFileStream);
 			m_zipStream.SetLevel			(nCompression);
 		}
-		public void Close()
+		/// <summary>
+		/// Returns false when the archive could not be finished; the file is closed either way.
+		/// </summary>
+		public bool Close()
 		{
+			bool	bRetVal					= false;
 			try
 			{
 				if (m_zipStream != null) 
@@ -64,18 +68,31 @@ namespace Archive
 					m_zipFileStream.Close	();
 					m_zipFileStream			= null;
 				}
+				bRetVal						= true;
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show(ex.Message, Application.ProductName);
 			}
+			finally
+			{
+				// After a failed Finish the file is still released, and a second Close does nothing.
+				m_zipStream					= null;
+				if (m_zipFileStream != null)
+				{
+					try { m_zipFileStream.Close(); } catch (Exception) {}
+					m_zipFileStream			= null;
+				}
+			}
+			return bRetVal;
 		}
 		public bool Add(string strPathToFile, string strName)
 		{
 			bool	bRetVal					= false;
+			FileStream fileStream			= null;
 			try
 			{
-				FileStream fileStream		= File.OpenRead(strPathToFile);
+				fileStream					= File.OpenRead(strPathToFile);
 				long fileSize				= fileStream.Length;
 				// The whole file is held in memory so its size and CRC can be set before the entry
 				// header is written.
@@ -106,6 +123,8 @@ namespace Archive
 			}
 			catch (Exception ex)
 			{
+				// A read that fails part way still releases the source file.
+				if (fileStream != null) fileStream.Close();
 				MessageBox.Show(ex.Message, Application.ProductName);
 			}
 			return bRetVal;

@@ -77,7 +77,7 @@ namespace BackupScheduler {
 		/// </summary>
 		public void Add(float fVal) {
 			if(m_nCount == m_nCapacity) {
-				m_nCapacity *= 2;
+				m_nCapacity = Math.Max(m_nCapacity * 2, 1);
 				m_fArray = (float[])ArrayUtils.Resize(m_fArray, m_nCapacity);
 			}
 			m_fArray[m_nCount] = fVal;
@@ -376,7 +376,7 @@ namespace BackupScheduler {
 		/// </summary>
 		public void Add(double fVal) {
 			if(m_nCount == m_nCapacity) {
-				m_nCapacity *= 2;
+				m_nCapacity = Math.Max(m_nCapacity * 2, 1);
 				m_fArray = (double[])ArrayUtils.Resize(m_fArray, m_nCapacity);
 			}
 			m_fArray[m_nCount] = fVal;
@@ -622,7 +622,7 @@ namespace BackupScheduler {
 		/// </summary>
 		public void Add(int nVal) {
 			if(m_nCount == m_nCapacity) {
-				m_nCapacity *= 2;
+				m_nCapacity = Math.Max(m_nCapacity * 2, 1);
 				m_nArray = (int[])ArrayUtils.Resize(m_nArray, m_nCapacity);
 			}
 			m_nArray[m_nCount] = nVal;
@@ -867,7 +867,7 @@ namespace BackupScheduler {
 		/// </summary>
 		public void Add(short nVal) {
 			if(m_nCount == m_nCapacity) {
-				m_nCapacity *= 2;
+				m_nCapacity = Math.Max(m_nCapacity * 2, 1);
 				m_nArray = (short[])ArrayUtils.Resize(m_nArray, m_nCapacity);
 			}
 			m_nArray[m_nCount] = nVal;
@@ -1118,7 +1118,7 @@ namespace BackupScheduler {
 		/// </summary>
 		public void Add(string strVal) {
 			if(m_nCount == m_nCapacity) {
-				m_nCapacity *= 2;
+				m_nCapacity = Math.Max(m_nCapacity * 2, 1);
 				m_strArray = (string[])ArrayUtils.Resize(m_strArray, m_nCapacity);
 			}
 			m_strArray[m_nCount] = strVal;
@@ -1282,11 +1282,13 @@ namespace BackupScheduler {
 			// The first occurrence of each string is kept and later ones are dropped, so the
 			// original order survives. For example, [b,a,b,c,a] becomes [b,a,c].
 			foreach(string str in strClone) {
-				if(htList.ContainsKey(str) == false) {
+				// A Hashtable takes no null key, so DBNull stands for a null string.
+				object key = (str == null) ? (object)DBNull.Value : str;
+				if(htList.ContainsKey(key) == false) {
 					Add(str);
 					// The Hashtable serves only as a set of strings already seen; the stored value
 					// 1 is never read.
-					htList.Add(str, 1);
+					htList.Add(key, 1);
 				}
 			}
 		}

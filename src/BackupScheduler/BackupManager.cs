@@ -587,7 +587,7 @@ namespace BackupScheduler {
                     // The StreamWriter constructor overwrites the log file, so each run keeps only
                     // the latest log for the profile.
                     fileLog = new StreamWriter( strLogFilePath );
-                    strStr = string.Format( "Profile '{0}' Starting Backup: {1}", configItem.Name, System.DateTime.Now.ToString("dddd dd MMMM yyyy hh:mm:ss") );
+                    strStr = string.Format( "Profile '{0}' Starting Backup: {1}", configItem.Name, System.DateTime.Now.ToString("dddd dd MMMM yyyy HH:mm:ss") );
                     fileLog.WriteLine(strStr);
                     strSuccess = strStr + "\n";
 
@@ -792,7 +792,7 @@ namespace BackupScheduler {
 								}
 							}
 
-                            strStr = string.Format( "Ending Backup: {0}", System.DateTime.Now.ToString("dddd dd MMMM yyyy hh:mm:ss") );
+                            strStr = string.Format( "Ending Backup: {0}", System.DateTime.Now.ToString("dddd dd MMMM yyyy HH:mm:ss") );
                             fileLog.WriteLine( strStr );
                             strSuccess += strStr + "\n";
                         
@@ -888,7 +888,7 @@ namespace BackupScheduler {
 			bool bRetVal = false;
 			StringArrayList strSourceFiles = new StringArrayList();
 			StringArrayList strGeneratedDestFileList = new StringArrayList();
-			string strLogFilePath, strStr, strSourceFile, strDestFile, strZipFile, strTempFile;
+			string strLogFilePath, strStr, strSourceFile, strDestFile, strZipFile, strTempFile = "";
 			string strTempStr, strTempStr2;
 			ProgressForm progress = null;
             int iFileCount = 0;
@@ -919,7 +919,7 @@ namespace BackupScheduler {
                     // the previous archive with a partial one.
                     strTempFile = FileUtils.CreateTempFileWithExtension( ".zip" );
                     fileLog = new StreamWriter( strLogFilePath );
-                    strStr = string.Format( "Profile '{0}' Starting Backup: {1}", configItem.Name, System.DateTime.Now.ToString("dddd dd MMMM yyyy hh:mm:ss") );
+                    strStr = string.Format( "Profile '{0}' Starting Backup: {1}", configItem.Name, System.DateTime.Now.ToString("dddd dd MMMM yyyy HH:mm:ss") );
                     fileLog.WriteLine(strStr);
                     strSuccess = strStr + "\n";
 
@@ -941,6 +941,9 @@ namespace BackupScheduler {
                         if ( m_strBackupFiles.Count == 0 )
                         {
                             fileLog.WriteLine( "There are no files matching your requirements to backup!");
+                            // As in DoBackupToDir, nothing is backed up and the previous archive
+                            // stays in place.
+                            return bRetVal;
                         }
                         else
                         {
@@ -1085,8 +1088,12 @@ namespace BackupScheduler {
                                 throw new Exception( "Backup has been aborted by user!" );
                             }
 						
-                            // Finished file copies so close and copy zip file to dest
-                            zipWriter.Close();
+                            // Finished file copies so close and copy zip file to dest; an
+                            // archive that could not be finished is unreadable and replaces nothing.
+                            if ( !zipWriter.Close() )
+                            {
+                                throw new Exception( "Failed to finish the zip file!" );
+                            }
                             // The folder is created first, because File.Delete throws when the
                             // folder is missing.
                             ForceCreationOfZipDir( strZipFile );
@@ -1105,7 +1112,7 @@ namespace BackupScheduler {
 
                             FileUtils.DeleteFile( strTempFile );
 
-                            strStr = string.Format( "Ending Backup: {0}", System.DateTime.Now.ToString("dddd dd MMMM yyyy hh:mm:ss") );
+                            strStr = string.Format( "Ending Backup: {0}", System.DateTime.Now.ToString("dddd dd MMMM yyyy HH:mm:ss") );
                             fileLog.WriteLine( strStr );
                             strSuccess += strStr + "\n";
                                     
@@ -1142,6 +1149,13 @@ namespace BackupScheduler {
             }
             finally
             {
+                // On every path the writer is closed and the temporary zip removed.
+                if ( zipWriter != null )
+                {
+                    zipWriter.Close();
+                }
+                FileUtils.DeleteFile( strTempFile );
+
                 if ( fileLog != null )
                 {
                     fileLog.Close();

@@ -355,6 +355,7 @@ namespace BackupScheduler
                 {
                     if (!configItem.Enabled)
                     {
+                        font.Dispose();
                         font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Italic, GraphicsUnit.Point, ((System.Byte)(0)));
                     }
                 }

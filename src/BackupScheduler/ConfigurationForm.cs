@@ -1320,9 +1320,8 @@ namespace BackupScheduler
 
 			foreach(string strFile in m_strLocalSourceFileArray)
 			{
-				// String.Compare without options is case-sensitive, so the roots must match
-				// exactly as strings.
-				if(String.Compare(Directory.GetDirectoryRoot(strFile), strDirRoot) != 0)
+				// Drive letters match whatever their case, e.g. "c:\" and "C:\".
+				if(String.Compare(Directory.GetDirectoryRoot(strFile), strDirRoot, true) != 0)
 				{
 					strFailedFile = strFile;
 					bSuccess = false;
@@ -1339,7 +1338,7 @@ namespace BackupScheduler
 
 			foreach(DirectoryInformation dirInfo in m_dirLocalInfoArrayList)
 			{
-				if(String.Compare(Directory.GetDirectoryRoot(dirInfo.Directory), strDirRoot) != 0)
+				if(String.Compare(Directory.GetDirectoryRoot(dirInfo.Directory), strDirRoot, true) != 0)
 				{
 					strFailedDir = dirInfo.Directory;
 					bSuccess = false;

@@ -967,7 +967,8 @@ namespace BackupScheduler
 
 			strDay = strDay.Trim();
 		
-			strDay = strDay.Substring(0,3);
+			// A shorter string is compared whole and matches no day.
+			strDay = strDay.Substring(0, Math.Min(3, strDay.Length));
 
 			if(String.Compare(strDay,"Sun",true) == 0)
 			{

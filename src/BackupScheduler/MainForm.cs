@@ -580,7 +580,7 @@ namespace BackupScheduler
 			string strMessage = "";
 			if ( MainForm.GetTraceSwitch().TraceInfo == true )
 			{
-				strMessage = string.Format( "{0} - {1}", DateTime.Now.ToString( "dddd dd MMMM yyyy hh:mm:ss" ), strInfo );
+				strMessage = string.Format( "{0} - {1}", DateTime.Now.ToString( "dddd dd MMMM yyyy HH:mm:ss" ), strInfo );
 				Trace.WriteLine( strMessage );
 			}
 		}
@@ -1230,7 +1230,7 @@ namespace BackupScheduler
 			try
 			{
 				// Get stream
-				FileStream fs = File.Open( strFileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None );
+				FileStream fs = File.Open( strFileName, FileMode.Create, FileAccess.Write, FileShare.None );
 				stream = fs;
 
 				if ( fs != null )

@@ -1,5 +1,7 @@
 using System;
 using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace BackupScheduler
 {
@@ -11,7 +13,7 @@ namespace BackupScheduler
         /// Raise this when the saved key set changes; older files still load, newer files are
         /// rejected.
         /// </summary>
-        protected const int m_nSchemaVersion = 1;
+        protected const int m_nSchemaVersion = 2;
 		/// <summary>
 		/// Default used when no saved settings are loaded.
 		/// </summary>
@@ -78,7 +80,11 @@ namespace BackupScheduler
 		  m_strSMTPServer = (string)info.GetValue("SMTPServer",typeof(string));
 		  m_bSMTPRequireAuthorization = (bool)info.GetValue("SMTPRequireAuthorization",typeof(bool));
 		  m_strSMTPAuthUserName = (string)info.GetValue("SMTPAuthUserName",typeof(string));
-		  m_strSMTPAuthPassword = (string)info.GetValue("SMTPAuthPassword",typeof(string));
+		  // Schema 1 kept the password as entered; from schema 2 it is protected for the user.
+		  if(nSchemaVersion < 2)
+		    m_strSMTPAuthPassword = (string)info.GetValue("SMTPAuthPassword",typeof(string));
+		  else
+		    m_strSMTPAuthPassword = Encoding.UTF8.GetString(ProtectedData.Unprotect((byte[])info.GetValue("SMTPAuthPassword",typeof(byte[])), null, DataProtectionScope.CurrentUser));
 		  
 		}
 
@@ -96,8 +102,8 @@ namespace BackupScheduler
 		  info.AddValue("SMTPServer",m_strSMTPServer);
 		  info.AddValue("SMTPRequireAuthorization",m_bSMTPRequireAuthorization);
 		  info.AddValue("SMTPAuthUserName",m_strSMTPAuthUserName);
-		  // The password is stored as entered, beside the other values.
-		  info.AddValue("SMTPAuthPassword",m_strSMTPAuthPassword);
+		  // The password is stored protected for the current user, readable by no one else.
+		  info.AddValue("SMTPAuthPassword",ProtectedData.Protect(Encoding.UTF8.GetBytes(m_strSMTPAuthPassword), null, DataProtectionScope.CurrentUser));
 		  
 		}
 		#endregion

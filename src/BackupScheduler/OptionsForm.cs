@@ -1060,9 +1060,12 @@ namespace BackupScheduler
 						}
 					}
 
-					// Close the archive
+					// Close the archive; one that could not be finished is not sent
 
-					archiveWriter.Close();
+					if (archiveWriter.Close() == false)
+					{
+						throw new Exception("Failed to finish the feedback zip file!");
+					}
 				}
 
 				// Add the temp file to the list of attachments
@@ -1145,10 +1148,6 @@ namespace BackupScheduler
 				// Confirm
 				
 				MessageBox.Show("Feedback message has been sent.", Application.ProductName);
-
-				// Clean up				
-				
-				Utils.DeleteFile(backupSchedulerDataZip);
 			}
 			catch(Exception exception)
 			{
@@ -1157,6 +1156,16 @@ namespace BackupScheduler
 					Trace.WriteLine(exception.Message + exception.StackTrace);
 				}
 				MessageBox.Show(exception.Message, Application.ProductName);
+			}
+			finally
+			{
+				// Clean up, whether or not the mail went out
+
+				if (archiveWriter != null)
+				{
+					archiveWriter.Close();
+				}
+				Utils.DeleteFile(backupSchedulerDataZip);
 			}
 		}
 

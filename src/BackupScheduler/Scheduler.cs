@@ -285,7 +285,11 @@ namespace BackupScheduler
 			{
 				Bitmap bmp = new Bitmap(this.Width, this.Height);
 
-				Graphics g = Graphics.FromImage(bmp);
+				using (Graphics g = Graphics.FromImage(bmp))
+				{
+					// The page as it is shown on screen.
+					g.CopyFromScreen(PointToScreen(Point.Empty), Point.Empty, this.Size);
+				}
 			
 				DataObject dataObj = new DataObject(System.Windows.Forms.DataFormats.Bitmap, bmp);
 				Clipboard.SetDataObject(dataObj);
@@ -504,8 +508,8 @@ namespace BackupScheduler
 			UnicodeEncoding unicode=new UnicodeEncoding();
 			System.Guid guid=new System.Guid();
 
-			// UnicodeEncoding gives UTF-16, the text form the ole32 call reads.
-			byte[] progidBytes = unicode.GetBytes(strProgID);
+			// UnicodeEncoding gives UTF-16, the text form the ole32 call reads, ended by a null.
+			byte[] progidBytes = unicode.GetBytes(strProgID + "\0");
 			nResult= CLSIDFromString(progidBytes, out guid);
 			Trace.WriteLineIf(nResult!=0, "CLSIDFromString ErrorCode="+nResult.ToString());
 			// ThrowExceptionForHR throws only for failure codes; success codes such as S_FALSE

@@ -234,9 +234,7 @@ namespace BackupScheduler
                     s_frmSplash.m_dblOpacityIncrement = -s_frmSplash.m_dblOpacityDecrement;
                     s_frmSplash = null;
                     s_frmOwner = null;
-                    // From here IsSplashScreenAlive and WaitForClose see no thread, even while the
-                    // fade-out is still running.
-                    s_oThread = null;
+                    // s_oThread stays, so WaitForClose still waits for the fade-out to end.
                 }
             }
         }

@@ -176,7 +176,11 @@ namespace BackupScheduler
 
 					if (!Rectangle.Intersect(rcClient, rcItem).IsEmpty)
 					{
-						listBox.TopIndex = ++nTopIndex;
+						// A row already wholly inside the client area stays where it is.
+						if (!rcClient.Contains(rcItem))
+						{
+							listBox.TopIndex = ++nTopIndex;
+						}
 						return true;
 					}
 

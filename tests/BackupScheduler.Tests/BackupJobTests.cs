@@ -69,6 +69,25 @@ namespace BackupScheduler.Tests
 		}
 
 		[Fact]
+		public void ZipBackupWithNoMatchingFileKeepsThePreviousArchive()
+		{
+			string strSource = Test.TempDir();
+			Test.Write(Path.Combine(strSource, "a.log"), "not wanted");
+			string strZip = Test.Write(Path.Combine(Test.TempDir(), "kept.zip"), "previous archive");
+			ConfigurationItem item = Test.Profile("ZipNothing", strZip, true, strSource);
+			item.DirInfoArrayList[0].IncludeExtensionsMap = DirectoryInformation.GetExtensionsMap("txt");
+			TestMainForm form = TestMainForm.Fresh(item);
+			int nTempZips = Directory.GetFiles(Path.GetTempPath(), "*.zip").Length;
+
+			Assert.True(form.RunDue());
+
+			Assert.Equal("previous archive", File.ReadAllText(strZip));
+			Assert.True(DateTimeUtils.IsNull(item.LastBackedUpTime));
+			Assert.Contains("There are no files matching your requirements to backup!", File.ReadAllText(item.LogFileName));
+			Assert.Equal(nTempZips, Directory.GetFiles(Path.GetTempPath(), "*.zip").Length);
+		}
+
+		[Fact]
 		public void RelativePathsBelowAOneLetterTopFolderOrADriveStayBelowTheBase()
 		{
 			BackupManager manager = TestMainForm.Fresh().Manager;

@@ -133,6 +133,7 @@ namespace BackupScheduler.Tests
 					bMailShown = Control(dlg, "m_panelMail").Visible;
 					bGeneralShown = Control(dlg, "m_panelGeneral").Visible;
 					((NumericUpDown)Control(dlg, "m_spinTimerFrequency")).Value = nOld + 7;
+					Control(dlg, "m_editSMTPPassword").Text = "pass phrase 42";
 					Test.Click(dlg, "m_btnOK");
 				}
 				return true;
@@ -147,6 +148,11 @@ namespace BackupScheduler.Tests
 			Assert.False(bGeneralShown);
 			Assert.Equal(nOld + 7, options.TimerInterval);
 			Assert.Equal((nOld + 7) * 1000, timer.Interval);
+			// The password is kept, but not as readable text in Data.bsc
+			Assert.DoesNotContain("pass phrase 42", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(form.Document.FileName)));
+			form.Reload();
+			Assert.Equal("pass phrase 42", form.Document.OptionsData.SMTPAuthPassword);
+			options = form.Document.OptionsData;
 			options.TimerInterval = nOld;
 			form.SaveDocument(form.Document, form.Document.FileName);
 		}

@@ -207,6 +207,50 @@ namespace BackupScheduler.Tests
 		}
 	}
 
+	public class UnknownSizeArchiveTests
+	{
+		/// <summary>Written where the zip cannot go back, so each entry's size follows its data.</summary>
+		private class OneWayStream : MemoryStream
+		{
+			public override bool CanSeek { get { return false; } }
+		}
+
+		[Fact]
+		public void EntriesWhoseSizeFollowsTheirDataAreExtracted()
+		{
+			OneWayStream stream = new OneWayStream();
+			using (ZipOutputStream zip = new ZipOutputStream(stream))
+			{
+				zip.PutNextEntry(new ZipEntry("a.txt"));
+				byte[] text = System.Text.Encoding.UTF8.GetBytes("streamed");
+				zip.Write(text, 0, text.Length);
+			}
+			string strDir = Test.TempDir();
+			string strZip = Path.Combine(strDir, "streamed.zip");
+			File.WriteAllBytes(strZip, stream.ToArray());
+			ArchiveReader reader = new ArchiveReader();
+			reader.Open(strZip);
+			MemoryStream memory = new MemoryStream();
+			try
+			{
+				using (new DialogAnswerer())
+				{
+					Assert.Equal(ArchiveReader.m_cnExtractSuccess, reader.Extract("a.txt", Path.Combine(strDir, "one.txt")));
+					Assert.Equal(ArchiveReader.m_cnExtractSuccess, reader.Extract("a.txt", memory));
+					Assert.Equal(ArchiveReader.m_cnExtractSuccess, reader.Extract(Path.Combine(strDir, "all")));
+				}
+			}
+			finally
+			{
+				reader.Close();
+			}
+
+			Assert.Equal("streamed", File.ReadAllText(Path.Combine(strDir, "one.txt")));
+			Assert.Equal("streamed", System.Text.Encoding.UTF8.GetString(memory.ToArray()));
+			Assert.Equal("streamed", File.ReadAllText(Path.Combine(strDir, "all", "a.txt")));
+		}
+	}
+
 	public class WebBrowserTests
 	{
 		[Fact]

@@ -36,6 +36,28 @@ namespace BackupScheduler.Tests
 		}
 
 		[Fact]
+		public void ListsTrimmedToNoCapacityGrowAgainAndRemoveDuplicatesKeepsOneNull()
+		{
+			FloatArrayList floats = new FloatArrayList();
+			floats.TrimToSize();
+			floats.Add(1.5f);
+			IntArrayList ints = new IntArrayList();
+			ints.Capacity = 0;
+			ints.Add(7);
+			StringArrayList strings = new StringArrayList();
+			strings.TrimToSize();
+			foreach (string str in new[] { "a", null, "a", null, "b" })
+			{
+				strings.Add(str);
+			}
+			strings.RemoveDuplicates();
+
+			Assert.Equal(1.5f, floats[0]);
+			Assert.Equal(7, ints[0]);
+			Assert.Equal(new[] { "a", null, "b" }, strings.Cast<string>().ToArray());
+		}
+
+		[Fact]
 		public void FilesToBackUpFollowRecursionExtensionsAndSingleFiles()
 		{
 			string strRoot = Test.TempDir();
