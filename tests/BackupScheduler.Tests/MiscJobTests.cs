@@ -205,10 +205,7 @@ namespace BackupScheduler.Tests
 			Assert.Equal(new[] { Path.Combine(strParent, "a") }, Directory.GetFileSystemEntries(strParent));
 			Assert.Equal(new[] { strBase }, Directory.GetFileSystemEntries(Path.Combine(strParent, "a")));
 		}
-	}
 
-	public class UnknownSizeArchiveTests
-	{
 		/// <summary>Written where the zip cannot go back, so each entry's size follows its data.</summary>
 		private class OneWayStream : MemoryStream
 		{
