@@ -124,7 +124,7 @@ namespace Archive
 					int len					=	(int) writer.BaseStream.Position;
 					m_extraDataBytes		=	new byte[len];
 					writer.Seek(0, SeekOrigin.Begin);
-					writer.BaseStream.Read(m_extraDataBytes, 0, (int)len);
+					writer.BaseStream.Read(m_extraDataBytes, 0, len);
 				}
 				catch(Exception e)
 				{

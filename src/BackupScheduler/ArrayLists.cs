@@ -45,7 +45,7 @@ namespace BackupScheduler {
             list.Clear();
 
             for(int ctr = 0; ctr < Count; ++ctr)
-                list.Add((float)this[ctr]);
+                list.Add(this[ctr]);
 
             return list;
         }

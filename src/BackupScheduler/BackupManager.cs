@@ -338,10 +338,10 @@ namespace BackupScheduler {
             {
                 for ( int i=0; i<strFileList.Count; i++ )
                 {
-                    strFile = (string)strFileList[i];
+                    strFile = strFileList[i];
                     // An empty root directory means the file is kept by name only, at the top
                     // level below the destination.
-                    strDir = (string)strRootDirArray[i];
+                    strDir = strRootDirArray[i];
 
                     if ( strDir.Length > 0 )
                     {
@@ -421,7 +421,7 @@ namespace BackupScheduler {
             {
                 for ( int i=0; i<strFileList.Count; i++ )
                 {
-                    strFile = (string)strFileList[i];
+                    strFile = strFileList[i];
                     sbRetStr = new StringBuilder( 256 );
                     if ( Win32.PathRelativePathTo( sbRetStr, strBaseDir, 128u, strFile, 128u ) == true )
                     {
@@ -658,8 +658,8 @@ namespace BackupScheduler {
 
                             for ( i=0; i<iFileCount; i++ )
                             {
-                                strSourceFile = (string)m_strBackupFiles[i];
-                                strDestFile = (string)strGeneratedDestFileList[i];
+                                strSourceFile = m_strBackupFiles[i];
+                                strDestFile = strGeneratedDestFileList[i];
 
                                 // Skipped refreshes still pump messages, so the progress window
                                 // and its abort button keep responding during long copies.
@@ -996,8 +996,8 @@ namespace BackupScheduler {
                             BackupManagerZipStep.s_zipWriter = zipWriter;
                             for ( i=0; i<iFileCount; i++ )
                             {
-                                strSourceFile = (string)m_strBackupFiles[i];
-                                strDestFile = (string)strGeneratedDestFileList[i];
+                                strSourceFile = m_strBackupFiles[i];
+                                strDestFile = strGeneratedDestFileList[i];
 
                                 if ( (i==0) || ( (i + 1) % iDisplayUpdateFrequency == 0 ) || i==(iFileCount - 1) || ( new FileInfo( strSourceFile ).Length > 400000 ) )
                                 {

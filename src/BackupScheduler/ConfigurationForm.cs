@@ -948,8 +948,8 @@ namespace BackupScheduler
 		private void ConfigurationForm_Load(object sender, System.EventArgs e)
 		{
 			// install local copies (to work with)
-			m_strLocalSourceFileArray = (StringArrayList)m_configuration.SourceFileArray.Clone();
-			m_dirLocalInfoArrayList = (DirectoryInformationArrayList)m_configuration.DirInfoArrayList.Clone();
+			m_strLocalSourceFileArray = m_configuration.SourceFileArray.Clone();
+			m_dirLocalInfoArrayList = m_configuration.DirInfoArrayList.Clone();
 
 			// initialize our lists
 			m_listSourceFiles.Target = this;
@@ -1592,7 +1592,7 @@ namespace BackupScheduler
 				// Rows outside the list yield an empty string rather than an error.
 				if(nRow >= 0 && nRow < m_strLocalSourceFileArray.Count)
 				{
-					strRetVal = (string)m_strLocalSourceFileArray[nRow];
+					strRetVal = m_strLocalSourceFileArray[nRow];
 				}
 			}
 			catch(Exception ex)
