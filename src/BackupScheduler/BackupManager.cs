@@ -345,11 +345,10 @@ namespace BackupScheduler {
 
                     if ( strDir.Length > 0 )
                     {
-                        sbRetStr = new StringBuilder( 256 );
-                        // The buffer holds 256 characters, so longer relative paths cannot be
-                        // returned. The 128u arguments are passed as file attributes for both
-                        // paths.
-                        if ( Win32.PathRelativePathTo( sbRetStr, strDir, 128u, strFile, 128u ) == true )
+                        sbRetStr = new StringBuilder( Win32.MAX_PATH );
+                        // The buffer holds MAX_PATH (256) characters, so longer relative paths
+                        // cannot be returned. Both paths are passed as normal files.
+                        if ( Win32.PathRelativePathTo( sbRetStr, strDir, Win32.FILE_ATTRIBUTE_NORMAL, strFile, Win32.FILE_ATTRIBUTE_NORMAL ) == true )
                         {
                             strFile2 = sbRetStr.ToString();
 
@@ -422,8 +421,8 @@ namespace BackupScheduler {
                 for ( int i=0; i<strFileList.Count; i++ )
                 {
                     strFile = strFileList[i];
-                    sbRetStr = new StringBuilder( 256 );
-                    if ( Win32.PathRelativePathTo( sbRetStr, strBaseDir, 128u, strFile, 128u ) == true )
+                    sbRetStr = new StringBuilder( Win32.MAX_PATH );
+                    if ( Win32.PathRelativePathTo( sbRetStr, strBaseDir, Win32.FILE_ATTRIBUTE_NORMAL, strFile, Win32.FILE_ATTRIBUTE_NORMAL ) == true )
                     {
                         strFile2 = sbRetStr.ToString();
 
@@ -989,10 +988,10 @@ namespace BackupScheduler {
                         zipWriter = new Archive.ArchiveWriter();	// Object always returned so we don't check for null
                         if ( zipWriter != null )
                         {
-                            // The archive is opened with level 9. The static BackupManagerZipStep
+                            // The archive is opened at the highest level. The static BackupManagerZipStep
                             // fields mirror the current file only for that class; the delegate
                             // call below receives its arguments directly.
-                            zipWriter.Open( strTempFile, 9 );
+                            zipWriter.Open( strTempFile, Archive.ArchiveWriter.clMaxCompression );
                             BackupManagerZipStep.s_zipWriter = zipWriter;
                             for ( i=0; i<iFileCount; i++ )
                             {

@@ -1354,7 +1354,7 @@ namespace BackupScheduler
 			bLoaded = false;
 			if ( archiveWriter != null )
 			{
-				archiveWriter.Open( strArchive, 9 );
+				archiveWriter.Open( strArchive, Archive.ArchiveWriter.clMaxCompression );
 				bLoaded = true;
 
 				bLoaded = true;

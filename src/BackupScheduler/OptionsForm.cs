@@ -1039,7 +1039,7 @@ namespace BackupScheduler
 				{
 					// Open the archive for writing
 
-					archiveWriter.Open(backupSchedulerDataZip, 9);
+					archiveWriter.Open(backupSchedulerDataZip, Archive.ArchiveWriter.clMaxCompression);
 
 					// Write the files out, excluding the log file
 
