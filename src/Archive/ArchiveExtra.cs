@@ -108,16 +108,12 @@ namespace Archive
 					// exactly this order.
 					writer.Write(m_lMagic.ToString());
 					writer.Write(m_lVersion.ToString());
-					string dtCreationTime			= m_dtCreationTime.ToString(m_strTimeFormat);
-					writer.Write(dtCreationTime);
-					string dtLastAccessTime			= m_dtLastAccessTime.ToString(m_strTimeFormat);
-					writer.Write(dtLastAccessTime);
-					string dtLastWriteTime			= m_dtLastWriteTime.ToString(m_strTimeFormat);
-					writer.Write(dtLastWriteTime);
+					writer.Write(m_dtCreationTime.ToString(m_strTimeFormat));
+					writer.Write(m_dtLastAccessTime.ToString(m_strTimeFormat));
+					writer.Write(m_dtLastWriteTime.ToString(m_strTimeFormat));
 					// Flag enums format as names, e.g. "ReadOnly, Archive", which Enum.Parse
 					// accepts back.
-					string  faAttributes			= m_faAttributes.ToString();
-					writer.Write(faAttributes);				
+					writer.Write(m_faAttributes.ToString());
 					writer.Flush();
 
 					// get my buffer

@@ -143,13 +143,12 @@ namespace Archive
 				if (memStream == null) throw new ArgumentNullException();
 
 				byte[] buffer				= memStream.ToArray();
-				long bufferSize				= buffer.Length;
 
 				ZipEntry entry				= new ZipEntry(strName);
 				// Memory entries carry no extra block, so extraction restores no times or
 				// attributes for them.
 				entry.DateTime				= DateTime.Now;
-				entry.Size					= bufferSize;
+				entry.Size					= buffer.Length;
 				m_CRC.Reset					();
 				m_CRC.Update				(buffer);
 				entry.Crc					= m_CRC.Value;

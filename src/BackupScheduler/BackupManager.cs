@@ -623,8 +623,7 @@ namespace BackupScheduler {
                             // Add destdir to paths
                             for ( int j=0; j<strGeneratedDestFileList.Count; j++ )
                             {
-                                strTempStr = configItem.DestDir + strGeneratedDestFileList[j];
-                                strGeneratedDestFileList[j] = strTempStr;
+                                strGeneratedDestFileList[j] = configItem.DestDir + strGeneratedDestFileList[j];
                             }
 
                             // Create progress dialog as required
@@ -888,7 +887,7 @@ namespace BackupScheduler {
 			StringArrayList strSourceFiles = new StringArrayList();
 			StringArrayList strGeneratedDestFileList = new StringArrayList();
 			string strLogFilePath, strStr, strSourceFile, strDestFile, strZipFile, strTempFile = "";
-			string strTempStr, strTempStr2;
+			string strTempStr;
 			ProgressForm progress = null;
             int iFileCount = 0;
             int iDisplayUpdateFrequency = 1;
@@ -1061,11 +1060,9 @@ namespace BackupScheduler {
                             if ( !bAborted )
                             {
                                 strTempStr = string.Format("Copied {0} of {1} ({2}%)", (iFileCount).ToString(), iFileCount.ToString(), iPercentage.ToString() );
-                                strTempStr2 = "Please wait preparing zip file....";
-
                                 if ( progress != null )
                                 {
-                                    progress.SetInfoText( iFileCount, strTempStr, strTempStr2 );
+                                    progress.SetInfoText( iFileCount, strTempStr, "Please wait preparing zip file...." );
                                 }
                             }
 						

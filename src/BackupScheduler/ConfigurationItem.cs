@@ -876,8 +876,6 @@ namespace BackupScheduler
 			
 			if(m_ActiveDaysMap.ContainsKey(nDay) == true)
 			{
-				int	nTemp = (int)m_ActiveDaysMap[nDay];
-
 				bResult = true;
 			}
 			
