@@ -429,7 +429,7 @@ namespace BackupScheduler
 			this.m_btnEditSourceDir.Size = new System.Drawing.Size(55, 19);
 			this.m_btnEditSourceDir.TabIndex = 25;
 			this.m_btnEditSourceDir.Text = "&Edit";
-			this.m_btnEditSourceDir.Click += new System.EventHandler(this.m_editSourceDir_Click);
+			this.m_btnEditSourceDir.Click += new System.EventHandler(this.m_btnEditSourceDir_Click);
 			// 
 			// m_btnAddSourceDir
 			// 
@@ -1153,7 +1153,7 @@ namespace BackupScheduler
 			}
 		}
 
-		private void m_editSourceDir_Click(object sender, System.EventArgs e)
+		private void m_btnEditSourceDir_Click(object sender, System.EventArgs e)
 		{
 			OnEditSourceDirectory();
 		}

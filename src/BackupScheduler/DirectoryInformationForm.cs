@@ -20,7 +20,7 @@ namespace BackupScheduler
 		private System.Windows.Forms.Label m_labelInfo;
 		private System.Windows.Forms.Button m_btnCancel;
 		private System.Windows.Forms.Button m_btnOK;
-		private System.Windows.Forms.Panel m_panelZipPathInfo;
+		private System.Windows.Forms.Panel m_panelExtensions;
 		private System.Windows.Forms.RadioButton m_radioExcludeExtensions;
 		private System.Windows.Forms.RadioButton m_radioIncludeExtensions;
 		private System.Windows.Forms.TextBox m_editIncludeExtensions;
@@ -74,12 +74,12 @@ namespace BackupScheduler
 			this.m_labelInfo = new System.Windows.Forms.Label();
 			this.m_btnCancel = new System.Windows.Forms.Button();
 			this.m_btnOK = new System.Windows.Forms.Button();
-			this.m_panelZipPathInfo = new System.Windows.Forms.Panel();
+			this.m_panelExtensions = new System.Windows.Forms.Panel();
 			this.m_editExcludeExtensions = new System.Windows.Forms.TextBox();
 			this.m_editIncludeExtensions = new System.Windows.Forms.TextBox();
 			this.m_radioExcludeExtensions = new System.Windows.Forms.RadioButton();
 			this.m_radioIncludeExtensions = new System.Windows.Forms.RadioButton();
-			this.m_panelZipPathInfo.SuspendLayout();
+			this.m_panelExtensions.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// m_editDirectory
@@ -155,17 +155,17 @@ namespace BackupScheduler
 			this.m_btnOK.Text = "OK";
 			this.m_btnOK.Click += new System.EventHandler(this.m_btnOK_Click);
 			// 
-			// m_panelZipPathInfo
+			// m_panelExtensions
 			// 
-			this.m_panelZipPathInfo.BackColor = System.Drawing.Color.Transparent;
-			this.m_panelZipPathInfo.Controls.Add(this.m_editExcludeExtensions);
-			this.m_panelZipPathInfo.Controls.Add(this.m_editIncludeExtensions);
-			this.m_panelZipPathInfo.Controls.Add(this.m_radioExcludeExtensions);
-			this.m_panelZipPathInfo.Controls.Add(this.m_radioIncludeExtensions);
-			this.m_panelZipPathInfo.Location = new System.Drawing.Point(24, 136);
-			this.m_panelZipPathInfo.Name = "m_panelZipPathInfo";
-			this.m_panelZipPathInfo.Size = new System.Drawing.Size(552, 60);
-			this.m_panelZipPathInfo.TabIndex = 41;
+			this.m_panelExtensions.BackColor = System.Drawing.Color.Transparent;
+			this.m_panelExtensions.Controls.Add(this.m_editExcludeExtensions);
+			this.m_panelExtensions.Controls.Add(this.m_editIncludeExtensions);
+			this.m_panelExtensions.Controls.Add(this.m_radioExcludeExtensions);
+			this.m_panelExtensions.Controls.Add(this.m_radioIncludeExtensions);
+			this.m_panelExtensions.Location = new System.Drawing.Point(24, 136);
+			this.m_panelExtensions.Name = "m_panelExtensions";
+			this.m_panelExtensions.Size = new System.Drawing.Size(552, 60);
+			this.m_panelExtensions.TabIndex = 41;
 			// 
 			// m_editExcludeExtensions
 			// 
@@ -215,7 +215,7 @@ namespace BackupScheduler
 			this.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("$this.BackgroundImage")));
 			this.CancelButton = this.m_btnCancel;
 			this.ClientSize = new System.Drawing.Size(592, 229);
-			this.Controls.Add(this.m_panelZipPathInfo);
+			this.Controls.Add(this.m_panelExtensions);
 			this.Controls.Add(this.m_btnCancel);
 			this.Controls.Add(this.m_btnOK);
 			this.Controls.Add(this.m_labelInfo);
@@ -236,7 +236,7 @@ namespace BackupScheduler
 			this.Load += new System.EventHandler(this.DirectoryInformationForm_Load);
 			this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.DirectoryInformationForm_MouseUp);
 			this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.DirectoryInformationForm_MouseMove);
-			this.m_panelZipPathInfo.ResumeLayout(false);
+			this.m_panelExtensions.ResumeLayout(false);
 			this.ResumeLayout(false);
 
 		}

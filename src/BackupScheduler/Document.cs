@@ -52,15 +52,15 @@ namespace BackupScheduler
 
         public void SetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
-            int Version=0;
+            int nSchemaVersion=0;
 
-            Version = (int)info.GetValue("SchemaVersion", typeof(int));
+            nSchemaVersion = (int)info.GetValue("SchemaVersion", typeof(int));
 
             // A file from a newer schema is rejected rather than partly read; older or equal
             // versions load.
-            if (Version > Document.m_nSchemaVersion)
+            if (nSchemaVersion > Document.m_nSchemaVersion)
                 CustomExceptions.ThrowSchemaException(
-                    this.GetType(), Version, Document.m_nSchemaVersion
+                    this.GetType(), nSchemaVersion, Document.m_nSchemaVersion
                 );
 
             m_configData = (ConfigurationData)info.GetValue("ConfigurationData", typeof(ConfigurationData));

@@ -114,7 +114,7 @@ namespace BackupScheduler
             this.m_lblStatus.TabIndex = 1;
             this.m_lblStatus.Text = "Loading...";
             this.m_lblStatus.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
-            this.m_lblStatus.Click += new System.EventHandler(this.m_lblCVX1_Click);
+            this.m_lblStatus.Click += new System.EventHandler(this.m_lblStatus_Click);
             // 
             // m_lblVersion
             // 
@@ -351,7 +351,7 @@ namespace BackupScheduler
             m_strCompany = attrib2.Company;
         }
 
-        private void m_lblCVX1_Click(object sender, EventArgs e)
+        private void m_lblStatus_Click(object sender, EventArgs e)
         {
             SplashForm.CloseSplashScreen();
         }

@@ -39,7 +39,7 @@ namespace BackupScheduler
 		/// </summary>
 		public static bool IsNetworkDrive(string strPath)
 		{
-			bool blnIsFixedDrive = false;
+			bool bIsNetworkDrive = false;
 
 			if (Path.IsPathRooted(strPath))
 			{
@@ -58,7 +58,7 @@ namespace BackupScheduler
 					switch(nType)
 					{
 						case DRIVE_REMOTE:
-							blnIsFixedDrive = true;
+							bIsNetworkDrive = true;
 							break;
 					}
 					
@@ -68,7 +68,7 @@ namespace BackupScheduler
 				}
 			}
 
-			return blnIsFixedDrive;
+			return bIsNetworkDrive;
 		}
 
 		public static void FormatForWinXP(Control control)
